@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CYTELIX.SceneTransitions {
+    /// <summary>
+    /// Behaves exactly like BaseVideoSceneTransition.
+    /// </summary>
+    public class ARScannerSceneTransition : BaseVideoSceneTransition {
+    }
+}
