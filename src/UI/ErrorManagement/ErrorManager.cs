@@ -18,6 +18,8 @@ namespace UI.ErrorManagement
         [SerializeField]
         private GameObject SmallDevicePrefab;
 
+        private readonly System.Collections.Generic.List<GameObject> openPrompts = new System.Collections.Generic.List<GameObject>();
+
         private ErrorManager()
         {
         }
@@ -67,6 +69,7 @@ namespace UI.ErrorManagement
             }
 
             GameObject ErrorPrompt = Instantiate(ErrorPromptPrefab, canvas.transform);
+            openPrompts.Add(ErrorPrompt);
 
             // Without a return action the popup gets no signals, so nothing here destroys it.
             if(returnAction == null)
@@ -96,12 +99,13 @@ namespace UI.ErrorManagement
 
         public void ClearAllOpenErrorPrompts()
         {
-
+            openPrompts.ForEach(prompt => { if (prompt) Destroy(prompt); });
+            openPrompts.Clear();
         }
         
         public bool GetIsPromptDisplayed()
         {
-            return false;
+            return openPrompts.Exists(prompt => prompt);
         }
 
     }

@@ -1,0 +1,6 @@
+namespace Conventions.Examples
+{
+    public enum ErrorCode
+    {
+    }
+}

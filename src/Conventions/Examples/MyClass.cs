@@ -1,0 +1,7 @@
+namespace Conventions.Examples
+{
+    public class MyClass
+    {
+        public delegate void AlarmEventHandler();
+    }
+}

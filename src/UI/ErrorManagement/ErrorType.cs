@@ -1,0 +1,9 @@
+namespace UI.ErrorManagement
+{
+    public enum ErrorType
+    {
+        NoGyroscopeFound,
+        BadPerformance,
+        SmallDevice
+    }
+}

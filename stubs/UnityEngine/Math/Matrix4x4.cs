@@ -1,0 +1,151 @@
+// Stand-in for Unity's Matrix4x4 (UnityEngine.Matrix4x4): column-major 4x4 matrix (GUI scaling, camera projection).
+using System;
+
+namespace UnityEngine
+{
+    public struct Matrix4x4
+    {
+        // m<row><column>
+        public float m00, m10, m20, m30;
+        public float m01, m11, m21, m31;
+        public float m02, m12, m22, m32;
+        public float m03, m13, m23, m33;
+
+        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
+        {
+            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
+            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
+            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
+            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
+        }
+
+        public float this[int row, int column]
+        {
+            get => this[row + column * 4];
+            set => this[row + column * 4] = value;
+        }
+
+        /// <summary>Element by column-major index (row + column * 4).</summary>
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return m00;
+                    case 1: return m10;
+                    case 2: return m20;
+                    case 3: return m30;
+                    case 4: return m01;
+                    case 5: return m11;
+                    case 6: return m21;
+                    case 7: return m31;
+                    case 8: return m02;
+                    case 9: return m12;
+                    case 10: return m22;
+                    case 11: return m32;
+                    case 12: return m03;
+                    case 13: return m13;
+                    case 14: return m23;
+                    case 15: return m33;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: m00 = value; break;
+                    case 1: m10 = value; break;
+                    case 2: m20 = value; break;
+                    case 3: m30 = value; break;
+                    case 4: m01 = value; break;
+                    case 5: m11 = value; break;
+                    case 6: m21 = value; break;
+                    case 7: m31 = value; break;
+                    case 8: m02 = value; break;
+                    case 9: m12 = value; break;
+                    case 10: m22 = value; break;
+                    case 11: m32 = value; break;
+                    case 12: m03 = value; break;
+                    case 13: m13 = value; break;
+                    case 14: m23 = value; break;
+                    case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+        }
+
+        public static Matrix4x4 zero => new Matrix4x4();
+
+        public static Matrix4x4 identity => new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f };
+
+        public static Matrix4x4 Scale(Vector3 vector) => new Matrix4x4 { m00 = vector.x, m11 = vector.y, m22 = vector.z, m33 = 1f };
+
+        /// <summary>Translation, rotation and scale: a point is scaled, then rotated, then moved.</summary>
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            Vector3 c0 = q * new Vector3(s.x, 0f, 0f);
+            Vector3 c1 = q * new Vector3(0f, s.y, 0f);
+            Vector3 c2 = q * new Vector3(0f, 0f, s.z);
+            return new Matrix4x4(new Vector4(c0.x, c0.y, c0.z, 0f), new Vector4(c1.x, c1.y, c1.z, 0f),
+                new Vector4(c2.x, c2.y, c2.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
+        }
+
+        /// <summary>OpenGL-style perspective projection (clip z -1..1, camera looking down -z); fov is vertical, in degrees.</summary>
+        public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
+        {
+            float f = 1f / MathF.Tan(fov * Mathf.Deg2Rad * 0.5f);
+            float depth = zNear - zFar;
+            return new Matrix4x4
+            {
+                m00 = f / aspect,
+                m11 = f,
+                m22 = (zFar + zNear) / depth,
+                m23 = 2f * zFar * zNear / depth,
+                m32 = -1f,
+            };
+        }
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
+            Matrix4x4 r = new Matrix4x4();
+            for (int row = 0; row < 4; row++)
+            {
+                for (int col = 0; col < 4; col++)
+                {
+                    r[row, col] = a[row, 0] * b[0, col] + a[row, 1] * b[1, col] + a[row, 2] * b[2, col] + a[row, 3] * b[3, col];
+                }
+            }
+            return r;
+        }
+
+        public static Vector4 operator *(Matrix4x4 m, Vector4 v)
+        {
+            return new Vector4(
+                m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
+                m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
+                m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
+                m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
+        }
+
+        /// <summary>Transforms a point, dividing by the resulting w (projective).</summary>
+        public Vector3 MultiplyPoint(Vector3 point)
+        {
+            Vector4 r = this * new Vector4(point.x, point.y, point.z, 1f);
+            return new Vector3(r.x / r.w, r.y / r.w, r.z / r.w);
+        }
+
+        public Vector3 MultiplyPoint3x4(Vector3 point)
+        {
+            Vector4 r = this * new Vector4(point.x, point.y, point.z, 1f);
+            return new Vector3(r.x, r.y, r.z);
+        }
+
+        public Vector3 MultiplyVector(Vector3 vector)
+        {
+            Vector4 r = this * new Vector4(vector.x, vector.y, vector.z, 0f);
+            return new Vector3(r.x, r.y, r.z);
+        }
+    }
+}

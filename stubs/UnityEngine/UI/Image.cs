@@ -1,0 +1,8 @@
+// Stand-in for Unity's UI (UnityEngine.UI): Image, a Graphic showing a Sprite.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+    }
+}
