@@ -108,6 +108,8 @@ public class ARGyroCamera : MonoBehaviour
         }
 
         lastUpdateTimestamp = Time.realtimeSinceStartup;
+
+        modifiedRotation = easedGyro;
         
         // Subtracts the yaw captured by ResetYaw, making that heading the new zero.
         if (resetYawOffset != 0)

@@ -31,7 +31,7 @@ public class BackgroundVFX : MonoBehaviour
     void Start()
     {
         iceBergMeshRenderers = IceBergGroup.GetComponentsInChildren<MeshRenderer>();
-        BloomModel.Settings copyBloomSettings = this.PostProcessingBehaviour.profile.bloom.settings;
+        this.currentBloomSettings = this.PostProcessingBehaviour.profile.bloom.settings;
     }
 
     /// <summary>

@@ -61,9 +61,9 @@ public abstract class BaseSceneNavigator : MonoBehaviour
             // Clones go under the prefab's own parent, so the scene prefab instance doubles as the
             // template and the layout anchor.
             var sceneNavigationItem = Instantiate(sceneNavigationItemPrefab, sceneNavigationItemPrefab.transform.parent);
-            sceneNavigationItem.Initialize(category.SceneName, category, firstUnlockedItem, category.MenuIcon, unlockedCount > 0);
             // Uses the list count before Add, giving indices 0, 1, 2 in creation order.
             PositionItem(sceneNavigationItem, navigationItems.Count);
+            sceneNavigationItem.Initialize(category.SceneName, category, firstUnlockedItem, category.MenuIcon, unlockedCount > 0);
 
             sceneNavigationItem.InteractionCompleted += SwitchToScene;
             navigationItems.Add(sceneNavigationItem);

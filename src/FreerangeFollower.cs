@@ -191,12 +191,12 @@ public class FreerangeFollower : MonoBehaviour, CYTELIX.SceneTransitions.ITransi
     animator.speed = AnimatorSpeedMultiple * actualSpeed;
 
     if (!creatureMovesin3Dspace)
-      Transform.Translate(TransformRotation * Vector3.forward * actualSpeed * deltaTime, Space.Self);
+      Transform.Translate(TransformRotation * Vector3.forward * actualSpeed * deltaTime, Space.World);
     else
       if (invertAxis)
-        transform.Translate(moveRefTrans.transform.forward * movementSpeedForward * Time.deltaTime, Space.Self);
+        transform.Translate(moveRefTrans.transform.forward * movementSpeedForward * Time.deltaTime, Space.World);
       else
-        transform.Translate(moveRefTrans.transform.right * movementSpeedForward * Time.deltaTime, Space.Self);
+        transform.Translate(moveRefTrans.transform.right * movementSpeedForward * Time.deltaTime, Space.World);
   }
   private void DoSmoothLookAtDirection()
   {

@@ -207,7 +207,7 @@ public class GameSceneUI : MonoBehaviour, ITransitionEventListener
 		TALROVANCamRig3 camRig = FindObjectOfType<TALROVANCamRig3>();
 		if (camRig != null && camRig.StereoRender != null)
 		{
-			camRig.StereoRender.GetComponentInChildren<TALROVANOverlayUI>().OnButtonClose.AddListener(OnVROverlayButtonPressed);
+			camRig.StereoRender.GetComponentInChildren<TALROVANOverlayUI>(true).OnButtonClose.AddListener(OnVROverlayButtonPressed);
 		}
 		else
 		{

@@ -55,6 +55,11 @@ public class MenuButtonsView : MonoBehaviour
         enterButton.onClick.AddListener(OnEnterButtonClicked);
     }
 
+    private void Start()
+    {
+        ResetInfo();
+    }
+
     /// <summary>
     /// The category whose page is nearest the scroll's normalized position: 0 is the first in
     /// ListIndex order and 1 the last.
@@ -74,7 +79,6 @@ public class MenuButtonsView : MonoBehaviour
         progressText.text = category.Collectibles.Count(item => item.IsUnlocked) + "/" + category.Collectibles.Count;
         previousButton.gameObject.SetActive(index > 0);
         nextButton.gameObject.SetActive(index < Categories.Length - 1);
-        enterButton.interactable = GetFirstUnlockedARCard(category) != null;
 
         canvasGroup.DOKill();
         canvasGroup.blocksRaycasts = true;
@@ -83,7 +87,8 @@ public class MenuButtonsView : MonoBehaviour
 
     /// <summary>
     /// Hides the buttons and info while the category scroll moves (MenuView's tween calls this when
-    /// it starts); once the scroll stops, ResetInfo shows the category it stopped at.
+    /// it starts); once the scroll stops, ResetInfo and the background show the category it stopped
+    /// at.
     /// </summary>
     public void Hide()
     {
@@ -110,6 +115,12 @@ public class MenuButtonsView : MonoBehaviour
         }
 
         ResetInfo();
+
+        BackgroundVFX backgroundVFX = FindObjectOfType<BackgroundVFX>();
+        if (backgroundVFX)
+        {
+            backgroundVFX.SetNewVFX(GetCurrentCategory());
+        }
     }
 
     private int GetCurrentIndex()
@@ -119,8 +130,7 @@ public class MenuButtonsView : MonoBehaviour
     }
 
     /// <summary>
-    /// As in the world menus, a category opens at its first unlocked AR card, and stays closed
-    /// without one.
+    /// As in the world menus, a category opens at its first unlocked AR card (null without one).
     /// </summary>
     private CollectibleItem GetFirstUnlockedARCard(CollectibleCategory category)
     {

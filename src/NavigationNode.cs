@@ -54,6 +54,7 @@ public class NavigationNode : MonoBehaviour, IWorldEventListener
 		WorldEventDispatcher.Instance.RegisterListener(this);
 		GetReferences();
 		ScaleMarker();
+		colliderIdentityRadius = myCollider.radius;
 		// Converts 0.25 cm to pixels and squares it, to compare against squared drag length; at
 		// 254 dpi that is 25 px, stored as 625.
 		dragDistPixelsSQR = dragDistanceCM / 2.54f * Screen.dpi;
@@ -88,7 +89,6 @@ public class NavigationNode : MonoBehaviour, IWorldEventListener
 		myGazeListener.TakeFocusSignal.AddListener(OnGazeTookFocus);
 
 		canvasIdentityScale = canvas.transform.localScale;
-		colliderIdentityRadius = myCollider.radius;
 		otherNodes = allNodes;
 	}
 

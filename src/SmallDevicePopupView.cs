@@ -25,7 +25,7 @@ public class SmallDevicePopupView : AbstractPopupView
         if (!buttonWasClicked)
         {
             ContinueButtonClickedSignal?.Invoke();
-            buttonWasClicked = false;
+            buttonWasClicked = true;
         }
     }
 
@@ -34,7 +34,7 @@ public class SmallDevicePopupView : AbstractPopupView
         if (!buttonWasClicked)
         {
             BackButtonClickedSignal?.Invoke();
-            buttonWasClicked = false;
+            buttonWasClicked = true;
         }
     }
 }

@@ -70,7 +70,6 @@ public class SolarSystem : MonoBehaviour {
 
 		Moon.parent.Rotate(Vector3.forward *(1/MoonOrbit)* Time.deltaTime * GlobalSpeed);
 		Jupiter.parent.Rotate(Vector3.forward *(1/JupiterOrbit)* Time.deltaTime *GlobalSpeed);
-		Moon.parent.Rotate (Vector3.forward * (1 / MoonOrbit) * Time.deltaTime * GlobalSpeed);
 		Saturn.parent.Rotate(Vector3.forward *(1/SaturnOrbit)* Time.deltaTime*GlobalSpeed);
 		// Keeps the Moon facing the Sun, using Vector3.left as its up direction.
 		Moon.LookAt (Sun, Vector3.left);

@@ -31,6 +31,7 @@ namespace StandIn
         private static bool inFrame;
         private static string pendingScene;
         private static AsyncOperation pendingLoad;
+        private static Dictionary<FieldInfo, object> initialStatics;
 
         internal static string ActiveScene = "";
         internal static float DeltaTime;
@@ -636,9 +637,10 @@ namespace StandIn
             {
                 buildingScene = null;
             }
-            foreach (GameObject go in gameObjects.ToArray())
+            // Taken before any Awake, so the children of a root moved by DontDestroyOnLoad in Awake still wake.
+            foreach (GameObject go in gameObjects.Where(g => SceneOf(g) == name).ToArray())
             {
-                if (!go.destroyed && !IsPrefab(go) && SceneOf(go) == name && go.activeInHierarchy)
+                if (!go.destroyed && !IsPrefab(go) && go.activeInHierarchy)
                 {
                     foreach (Component c in go.components.ToArray())
                     {
@@ -646,6 +648,8 @@ namespace StandIn
                     }
                 }
             }
+            // Objects destroyed in Awake go with the load, before any Start or Update.
+            ProcessDestroys();
             op.isDone = true;
         }
 
@@ -1108,23 +1112,47 @@ namespace StandIn
 
         // ---------------------------------------------------------------- game statics
 
-        /// <summary>A new launch starts with fresh statics: the game's static fields are cleared and their initializers run again.</summary>
+        /// <summary>
+        /// A new launch starts with fresh statics: the game's static collections are emptied, object references
+        /// cleared and other static fields set back to the values they had when first seen.
+        /// </summary>
         private static void ResetGameStatics()
         {
+            bool first = initialStatics == null;
+            if (first)
+            {
+                initialStatics = new Dictionary<FieldInfo, object>();
+            }
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Assembly-CSharp"))
             {
                 foreach (Type t in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (!f.IsLiteral && !f.IsInitOnly)
+                        if (f.IsLiteral)
                         {
-                            f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                            continue;
                         }
-                    }
-                    if (t.TypeInitializer != null)
-                    {
-                        t.TypeInitializer.Invoke(null, null);
+                        object value = f.GetValue(null);
+                        if (first && !(value is ICollection))
+                        {
+                            initialStatics[f] = value is Object ? null : value;
+                        }
+                        if (value is IList || value is IDictionary)
+                        {
+                            if (value is IList)
+                            {
+                                ((IList)value).Clear();
+                            }
+                            else
+                            {
+                                ((IDictionary)value).Clear();
+                            }
+                        }
+                        else if (!f.IsInitOnly && initialStatics.ContainsKey(f))
+                        {
+                            f.SetValue(null, initialStatics[f]);
+                        }
                     }
                 }
             }

@@ -70,6 +70,7 @@ namespace UI.ErrorManagement
 
             GameObject ErrorPrompt = Instantiate(ErrorPromptPrefab, canvas.transform);
             openPrompts.Add(ErrorPrompt);
+            ErrorPrompt.GetComponent<AbstractPopupView>().Show();
 
             // Without a return action the popup gets no signals, so nothing here destroys it.
             if(returnAction == null)

@@ -89,7 +89,7 @@ namespace UnityEngine
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null)
             {
-                Engine.MoveToScene(go.transform.root.gameObject, Engine.DontDestroyOnLoadScene);
+                Engine.MoveToScene(go, Engine.DontDestroyOnLoadScene);
             }
         }
 

@@ -290,10 +290,10 @@ namespace UnityEngine.UI.Extensions  {
 			float fastSwipRange = Mathf.Abs(difference);
 			int nextRow = (difference < 0) ? currentRow - 1 : currentRow + 1;
             nextRow = Mathf.Clamp(nextRow, 1, rowCount);
-			// movedToNext is false only when both the view and the target are row 1;
+			// movedToNext is false only when both the drag's start row and the target are row 1;
 			// movedToPrevious is false only when both are the last row.
-			bool movedToNext = !((GetCurrentRow() == 1 && nextRow == 1));
-			bool movedToPrevious = !((GetCurrentRow() == rowCount && nextRow == rowCount));
+			bool movedToNext = !((currentRow == 1 && nextRow == 1));
+			bool movedToPrevious = !((currentRow == rowCount && nextRow == rowCount));
 			// Fast swipe means release within 20 frames and a move of more than 0.02 of the range.
 			// It jumps a whole row however short the drag was.
 			if (UseFastSwipe && (fastSwipeCounter <= fastSwipeTarget && fastSwipRange > FastSwipeThreshold))
