@@ -4,123 +4,122 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 public class GazeTests
 {
-    private readonly ITestOutputHelper o;
-    public GazeTests(ITestOutputHelper o) { this.o = o; }
-
-    GazeCaster caster;
-    Crosshair cross;
     List<string> log = new List<string>();
+    GazeCaster eye;
 
-    GazeListener L(string name, Vector3 pos, Transform parent = null, bool hold = false)
+    GazeListener L(string n, Vector3 pos, Transform parent = null)
     {
-        var g = new GameObject(name);
+        var g = new GameObject(n, typeof(SphereCollider));
         g.transform.SetParent(parent);
         g.transform.position = pos;
-        g.AddComponent<SphereCollider>();
         var l = g.AddComponent<GazeListener>();
-        Engine.SetField(l, "GazeAndHold", hold);
-        l.TakeFocusSignal.AddListener(() => log.Add(name + ".in"));
-        l.GazeOutSignal.AddListener(() => log.Add(name + ".out"));
-        l.GazeCompleteSignal.AddListener(() => log.Add(name + ".done"));
-        l.GazeOutRecursiveSignal.AddListener(() => log.Add(name + ".rec"));
+        l.TakeFocusSignal.AddListener(() => log.Add(n + ".in"));
+        l.GazeOutSignal.AddListener(() => log.Add(n + ".out"));
+        l.GazeCompleteSignal.AddListener(() => log.Add(n + ".done"));
+        l.GazeOutRecursiveSignal.AddListener(() => log.Add(n + ".rec"));
         return l;
     }
 
-    [Fact]
-    public void Scratch()
+    void Scene(System.Action build)
     {
         Engine.Reset();
-        GazeListener a = null, b = null, c = null, child = null;
         Engine.RegisterScene("S", () =>
         {
-            var eye = new GameObject("Eye", typeof(Camera));
+            eye = new GameObject("Eye", typeof(Camera), typeof(GazeCaster)).GetComponent<GazeCaster>();
             eye.tag = "MainCamera";
-            caster = eye.AddComponent<GazeCaster>();
-            var ch = new GameObject("Cross");
-            ch.transform.SetParent(eye.transform);
-            cross = ch.AddComponent<Crosshair>();
-            var d = new GameObject("Def", typeof(Image)); var f = new GameObject("Foc"); var ld = new GameObject("Ld", typeof(Image));
-            d.GetComponent<Image>().material = new Material(Shader.Find("x"));
-            ld.GetComponent<Image>().material = new Material(Shader.Find("x"));
-            Engine.SetField(cross, "defaultCrosshair", d.GetComponent<Image>());
-            Engine.SetField(cross, "focusedCrosshair", f);
-            Engine.SetField(cross, "loaderImage", ld.GetComponent<Image>());
-            var n = L("N", new Vector3(0, 0, 3)); n.Interactable = false;
-            a = L("A", new Vector3(0, 0, 5));
-            b = L("B", new Vector3(0, 0, 8));
-            c = L("C", new Vector3(5, 0, 0));
-            child = L("Ch", new Vector3(5, 0, -5), c.transform);
+            build();
         });
         Engine.LoadScene("S");
-        Engine.Run(0.5f, 0.05f);
-        o.WriteLine("cur " + caster.CurrentListener?.name + " fill " + a.FocusPercentage + " prox " + caster.ProximityDetected + " " + caster.ProximityDistance + " cross " + cross.transform.localPosition + " " + cross.transform.localScale);
-        Engine.Run(1f, 0.05f);
-        o.WriteLine("log " + string.Join(" ", log) + " fill " + a.FocusPercentage);
-        caster.transform.rotation = Quaternion.Euler(0, 90, 0);
-        Engine.Step(0.05f);
-        o.WriteLine("cur " + caster.CurrentListener?.name + " log " + string.Join(" ", log));
-        Engine.Run(0.25f, 0.05f);
-        o.WriteLine("fill a " + a.FocusPercentage);
-        caster.transform.rotation = Quaternion.Euler(0, 135, 0);
-        Engine.Step(0.05f);
-        o.WriteLine("cur " + caster.CurrentListener?.name + " log " + string.Join(" ", log));
-        caster.transform.rotation = Quaternion.Euler(0, 180, 0);
-        Engine.Run(1f, 0.05f);
-        o.WriteLine("cur " + caster.CurrentListener?.name + " log " + string.Join(" ", log));
-        o.WriteLine("errors " + string.Join("\n", Engine.Errors));
     }
 
+    void Look(float yaw, float s) { eye.transform.rotation = Quaternion.Euler(0, yaw, 0); Engine.Run(s, 0.05f); }
+    string Log() { var s = string.Join(" ", log); log.Clear(); return s; }
+    static Image Img(string n, Transform p) { var i = new GameObject(n, typeof(Image)).GetComponent<Image>(); i.transform.SetParent(p); i.material = new Material(Shader.Find("x")); return i; }
+
     [Fact]
-    public void Scratch2()
+    public void CasterFocusesNearestListenerWhichFillsAndTheCrosshairFollows()
     {
-        Engine.Reset();
-        GazeListener ui = null, h = null;
-        GazeButtonAnimator anim = null; GazeAudioListener au = null;
-        Engine.RegisterScene("S", () =>
+        GazeListener a = null;
+        Crosshair x = null;
+        Image def = null, ld = null;
+        Scene(() =>
         {
-            var eye = new GameObject("Eye", typeof(Camera));
-            caster = eye.AddComponent<GazeCaster>();
+            x = new GameObject("X").AddComponent<Crosshair>();
+            x.transform.SetParent(eye.transform);
+            Engine.SetField(x, "defaultCrosshair", def = Img("D", x.transform));
+            Engine.SetField(x, "focusedCrosshair", Img("F", x.transform).gameObject);
+            Engine.SetField(x, "loaderImage", ld = Img("L", x.transform));
+            L("N", new Vector3(0, 0, 3)).Interactable = false;
+            a = L("A", new Vector3(0, 0, 5));
+            L("B", new Vector3(0, 0, 8));
+            L("Ch", new Vector3(5, 0, -5), L("C", new Vector3(5, 0, 0)).transform);
+        });
+        Look(0, 0.5f);
+        Assert.Equal(a, eye.CurrentListener);
+        Assert.InRange(ld.material.GetFloat("_Value"), 0.4f, 0.5f);
+        Assert.Equal(Vector3.zero, def.transform.localScale);
+        Assert.Equal(2.5f, eye.ProximityDistance, 4);
+        Assert.Equal(2.49f, x.transform.localPosition.z, 4);
+        Assert.Equal(0.4313f, x.transform.localScale.x, 4);
+        Look(0, 1);
+        Assert.Equal("A.in A.done", Log());
+        Look(90, 0.3f);
+        Assert.Equal(0.4f, a.FocusPercentage, 2);
+        Look(135, 0.5f);
+        Assert.Equal("A.out C.in A.rec C.out Ch.in", Log());
+        Look(180, 0.6f);
+        Assert.Equal("Ch.out C.rec Ch.rec", Log());
+        Assert.Equal(Vector3.one, def.transform.localScale);
+        Assert.Equal(0f, ld.material.GetFloat("_Value"));
+    }
+
+    // The UI listener at the screen centre is gazed whenever no 3D listener is hit.
+    [Fact]
+    public void HoldModeRepeatsAnimatorAndAudioFollowUIIsTheFallbackAndLockFreezes()
+    {
+        GazeListener h = null, ui = null;
+        GazeButtonAnimator anim = null;
+        Scene(() =>
+        {
             new GameObject("ES", typeof(EventSystem));
-            var img = new GameObject("Btn", typeof(Image));
-            img.transform.position = new Vector3(960, 540, 0);
-            ((RectTransform)img.transform).sizeDelta = new Vector2(100, 100);
-            ui = img.AddComponent<GazeListener>();
-            ui.GazeCompleteSignal.AddListener(() => log.Add("ui.done"));
-            h = L("H", new Vector3(0, 5, 0), null, true);
+            ui = new GameObject("Ui", typeof(Image), typeof(GazeListener)).GetComponent<GazeListener>();
+            ui.transform.position = new Vector3(960, 540, 0);
+            ((RectTransform)ui.transform).sizeDelta = Vector2.one * 100;
+            h = L("H", new Vector3(0, 0, 5));
+            Engine.SetField(h, "GazeAndHold", true);
             var mr = h.gameObject.AddComponent<MeshRenderer>();
             mr.material = new Material(Shader.Find("x"));
-            anim = h.gameObject.AddComponent<GazeButtonAnimator>();
-            Engine.SetField(anim, "meshRenderer", mr);
-            h.gameObject.AddComponent<AudioSource>();
-            au = h.gameObject.AddComponent<GazeAudioListener>();
-            Engine.SetField(au, "onTakeFocusClip", AudioClip.Create("in", 1000, 1, 1000, false));
-            Engine.SetField(au, "onGazeOutClip", AudioClip.Create("out", 1000, 1, 1000, false));
-            Engine.SetField(au, "onGazeOutRecursiveClip", AudioClip.Create("rec", 1000, 1, 1000, false));
+            Engine.SetField(anim = h.gameObject.AddComponent<GazeButtonAnimator>(), "meshRenderer", mr);
+            var au = h.gameObject.AddComponent<GazeAudioListener>();
+            foreach (var f in new[] { "onTakeFocusClip", "onGazeOutClip", "onGazeOutRecursiveClip" })
+                Engine.SetField(au, f, AudioClip.Create(f, 1000, 1, 1000, false));
         });
-        Engine.LoadScene("S");
-        Engine.Run(1.1f, 0.05f);
-        o.WriteLine("cur " + caster.CurrentListener?.name + " log " + string.Join(" ", log));
-        caster.transform.rotation = Quaternion.Euler(-90, 0, 0);
-        Engine.Run(0.5f, 0.05f);
-        var mr2 = h.GetComponent<MeshRenderer>();
-        o.WriteLine("cur " + caster.CurrentListener?.name + " scale " + h.transform.localScale + " gp " + mr2.material.GetFloat("_GazePercentage") + " clip " + h.GetComponent<AudioSource>().clip?.name + h.GetComponent<AudioSource>().isPlaying);
-        Engine.Run(3.5f, 0.05f);
-        o.WriteLine("log " + string.Join(" ", log));
+        var mat = h.GetComponent<MeshRenderer>().material;
+        var src = h.GetComponent<AudioSource>();
+        Look(0, 0.55f);
+        Assert.Equal(Vector3.one * 1.3f, h.transform.localScale);
+        Assert.Equal(h.FocusPercentage, mat.GetFloat("_GazePercentage"));
+        Assert.Equal("onTakeFocusClip", src.clip.name);
+        Look(0, 3.5f);
+        Assert.Equal("H.in H.done H.done H.done", Log());
+        Look(180, 1);
+        Assert.Equal(ui, eye.CurrentListener);
+        Assert.Equal(Vector3.one, h.transform.localScale);
+        Assert.True(src.isPlaying && src.clip.name == "onGazeOutRecursiveClip" && src.volume == 1);
         GazeCaster.SetLockState(true);
-        caster.transform.rotation = Quaternion.identity;
-        Engine.Run(0.5f, 0.05f);
-        o.WriteLine("locked cur " + caster.CurrentListener?.name);
+        Look(0, 0.5f);
+        Assert.Equal(ui, eye.CurrentListener);
         GazeCaster.SetLockState(false);
-        Engine.Run(0.5f, 0.05f);
-        o.WriteLine("cur " + caster.CurrentListener?.name + " scale " + h.transform.localScale + " clip " + h.GetComponent<AudioSource>().clip?.name + h.GetComponent<AudioSource>().isPlaying);
-        anim.Hide(); Engine.Run(0.6f, 0.05f);
-        o.WriteLine("alpha " + mr2.material.GetFloat("_Alpha") + " inter " + h.Interactable);
-        anim.Show(); Engine.Run(0.6f, 0.05f);
-        o.WriteLine("alpha " + mr2.material.GetFloat("_Alpha") + " inter " + h.Interactable);
-        o.WriteLine("errors " + string.Join("\n", Engine.Errors));
+        Look(0, 0.1f);
+        Assert.Equal(h, eye.CurrentListener);
+        anim.Hide();
+        Engine.Run(0.6f, 0.05f);
+        Assert.Equal(0f, mat.GetFloat("_Alpha"));
+        anim.Show();
+        Engine.Run(0.6f, 0.05f);
+        Assert.Equal(1f, mat.GetFloat("_Alpha"));
     }
 }

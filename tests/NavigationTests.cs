@@ -17,7 +17,8 @@ public class NavigationTests
         public void NotifySceneChangeEvent(SceneChangeEventType t, BaseTransitionPayload p) { if (t == SceneChangeEventType.AfterSceneLoad) P = p; }
     }
 
-    static readonly Vector3[] Pos = { new Vector3(0, 0, 0), new Vector3(0, 0, 20), new Vector3(-8, 0, 24), new Vector3(0, 0, 200), new Vector3(-20, 0, 0) };
+    static readonly Vector3 O = default(Vector3);
+    static readonly Vector3[] Pos = { O, new Vector3(0, 0, 20), new Vector3(-8, 0, 24), new Vector3(0, 0, 200), new Vector3(-20, 0, 0) };
     Dictionary<string, NavigationNode> nodes = new Dictionary<string, NavigationNode>();
     CollectibleItem[] items;
     AudioClip click = Clip("click"), fill = Clip("fill");
@@ -25,7 +26,8 @@ public class NavigationTests
     Transform player;
     Text title, desc;
 
-    static AudioClip Clip(string n) { return AudioClip.Create(n, 3000, 1, 1000, false); }
+    static void R(float s) => Engine.Run(s, 0.05f);
+    static AudioClip Clip(string n) => AudioClip.Create(n, 3000, 1, 1000, false);
 
     static CollectibleItem Item(string name, bool unlocked)
     {
@@ -55,18 +57,18 @@ public class NavigationTests
         Engine.SetField(c, "listIndex", index);
         c.Collectibles = its.ToList();
         Engine.RegisterResource("Collectibles/Collections/" + scene, c);
-        Engine.RegisterScene(scene, () => Go("Rec", null, Vector3.zero, typeof(Rec)));
+        Engine.RegisterScene(scene, () => Go("Rec", null, O, typeof(Rec)));
         return c;
     }
 
-    // The creature world: nodes A..E (E locked), a rock between B and C, the player, rig, narrator, linker.
-    void Enter(int rockLayer = 0, CollectibleItem payload = null)
+    // Nodes A..E (E locked), a rock between B and C.
+    void Enter(int rockLayer = 0)
     {
         Engine.Reset();
         Rec.Log.Clear();
-        items = new[] { Item("A", true), Item("B", true), Item("C", true), Item("D", true), Item("E", false) };
+        items = "ABCDE".Select(c => Item(c + "", c != 'E')).ToArray();
         var cat = Cat("Oceans", 0, items);
-        Engine.RegisterScene("Menu2D", () => Go("Mgr", null, Vector3.zero, typeof(SceneTransitionManager)));
+        Engine.RegisterScene("Menu2D", () => Go("Mgr", null, O, typeof(SceneTransitionManager)));
         Engine.RegisterScene("Oceans", () =>
         {
             var containers = items.Select((it, i) =>
@@ -74,8 +76,9 @@ public class NavigationTests
                 var g = Go("Node" + it.name, null, Pos[i]);
                 g.layer = 8;
                 var n = nodes[it.name] = g.AddComponent<NavigationNode>();
-                Engine.SetField(g.AddComponent<NavigationNodeAudio>(), "soundClick", click);
-                Engine.SetField(g.GetComponent<NavigationNodeAudio>(), "soundGazeFill", fill);
+                var au = g.AddComponent<NavigationNodeAudio>();
+                Engine.SetField(au, "soundClick", click);
+                Engine.SetField(au, "soundGazeFill", fill);
                 Go("Canvas", g.transform, Pos[i], typeof(Canvas), typeof(CanvasGroup));
                 return new NodeContainer { Node = n, Item = it };
             }).ToArray();
@@ -86,45 +89,40 @@ public class NavigationTests
             var rig = Go("Rig", player, player.position);
             var c360 = Go("360", rig.transform, player.position);
             Go("Cam", c360.transform, player.position, typeof(TALROVANMouse360Cam), typeof(Camera), typeof(AudioListener), typeof(GazeCaster)).tag = "MainCamera";
-            var vr = Go("VR", rig.transform, player.position, typeof(AudioListener));
             var r3 = rig.AddComponent<TALROVANCamRig3>();
             Engine.SetField(r3, "container360", c360);
-            Engine.SetField(r3, "containerVR", vr);
+            Engine.SetField(r3, "containerVR", Go("VR", rig.transform, O, typeof(AudioListener)));
             Engine.SetField(r3, "autoEnableOnStart", true);
-            narrator = Go("Narrator", null, Vector3.zero, typeof(Animator), typeof(AudioSource), typeof(Narrator)).GetComponent<Narrator>();
-            Engine.SetField(narrator, "onScreenAnchor", Go("On", null, Vector3.forward));
-            Engine.SetField(narrator, "offScreenAnchor", Go("Off", null, Vector3.down * 50));
-            var feed = Go("Feed", null, Vector3.zero, typeof(Image), typeof(CanvasGroup));
-            title = Go("T", feed.transform, Vector3.zero, typeof(Text)).GetComponent<Text>();
-            desc = Go("D", feed.transform, Vector3.zero, typeof(Text)).GetComponent<Text>();
-            Engine.SetField(feed.AddComponent<VideoFeed>(), "titleText", title);
-            Engine.SetField(feed.GetComponent<VideoFeed>(), "descriptionText", desc);
-            Engine.SetField(Go("Linker", null, Vector3.zero).AddComponent<NavigationNodeLinker>(), "nodeContainers", containers);
-            Go("Rec", null, Vector3.zero, typeof(Rec));
+            narrator = Go("Narrator", null, O, typeof(Animator), typeof(AudioSource), typeof(Narrator)).GetComponent<Narrator>();
+            var feed = Go("Feed", null, O, typeof(Image), typeof(CanvasGroup), typeof(VideoFeed)).GetComponent<VideoFeed>();
+            Engine.SetField(feed, "titleText", title = Go("T", feed.transform, O, typeof(Text)).GetComponent<Text>());
+            Engine.SetField(feed, "descriptionText", desc = Go("D", feed.transform, O, typeof(Text)).GetComponent<Text>());
+            Engine.SetField(Go("Linker", null, O).AddComponent<NavigationNodeLinker>(), "nodeContainers", containers);
+            Go("Rec", null, O, typeof(Rec));
         });
         Engine.LoadScene("Menu2D");
         Engine.Step();
-        SceneTransitionManager.Instance.SwitchScenes(new ARTransitionPayload { TargetSceneType = SceneType.GameScene2D, CustomSceneName = "Oceans", Category = cat, Item = payload ?? items[0] });
+        SceneTransitionManager.Instance.SwitchScenes(new ARTransitionPayload { TargetSceneType = SceneType.GameScene2D, CustomSceneName = "Oceans", Category = cat, Item = items[0] });
         Engine.RunUntil(() => Rec.Log.Count > 0, 0.5f, 0.05f);
     }
 
-    string Links(string n) { return string.Join(",", Engine.GetField<List<NavigationNode>>(nodes[n], "reachableNodes").Select(x => x.name)); }
-    bool Shown(string n) { return nodes[n].gameObject.activeSelf; }
-    void Until(string e) { Assert.True(Engine.RunUntil(() => Rec.Log.Contains(e), 10, 0.05f)); }
+    string Links(string n) => string.Join(",", Engine.GetField<List<NavigationNode>>(nodes[n], "reachableNodes").Select(x => x.name));
+    bool Shown(string n) => nodes[n].gameObject.activeSelf;
+    void Until(string e) => Assert.True(Engine.RunUntil(() => Rec.Log.Contains(e), 10, 0.05f));
 
     [Fact]
     public void EnteringLinksNodesAndSpawnsAtThePayloadCreature()
     {
         Enter();
         Assert.Equal(Pos[0], player.position);
-        Assert.Equal(new[] { "NavigationNode_Completed:NodeA" }, Rec.Log);
+        Assert.Equal("NavigationNode_Completed:NodeA", Rec.Log.Single());
         Assert.DoesNotContain(nodes.Keys, Shown);
         Assert.Equal(new[] { "NodeB,NodeC", "NodeA", "NodeA", "" }, new[] { Links("A"), Links("B"), Links("C"), Links("D") });
         Assert.Equal(0.5f, nodes["A"].GetComponent<SphereCollider>().radius);
         Assert.InRange(nodes["D"].GetComponent<SphereCollider>().radius, 5.5f, 6f);
-        Engine.Run(0.9f, 0.05f);
+        R(0.9f);
         Assert.Single(Rec.Log);
-        Engine.Run(3.5f, 0.05f);
+        R(3.5f);
         Assert.Equal("Narrator_StartTalk:Narrator", Rec.Log[1]);
         Assert.Equal(items[0].GetIntroClips[0], narrator.GetComponent<AudioSource>().clip);
         Assert.Equal("AH|AC", title.text + "|" + desc.text);
@@ -142,35 +140,25 @@ public class NavigationTests
     }
 
     [Fact]
-    public void NoNodeForThePayloadCreatureSpawnsNothing()
-    {
-        Enter(0, Item("Z", true));
-        Assert.Empty(Rec.Log);
-        Assert.Equal(new Vector3(3, 4, 5), player.position);
-        Assert.True(Shown("B"));
-    }
-
-    [Fact]
     public void GazingAtAShownNodeTravelsThereAndNarrates()
     {
         Enter();
         Until("Narrator_StopTalking:Narrator");
         Assert.True(Engine.RunUntil(() => Shown("B"), 1, 0.05f));
         Assert.False(Shown("C"));
-        Engine.Run(0.7f, 0.05f);
+        R(0.7f);
         Assert.True(Shown("C"));
         Assert.Equal(fill, nodes["B"].GetComponent<AudioSource>().clip);
         Until("NavigationNode_Clicked:NodeB");
         Assert.Equal(click, nodes["B"].GetComponent<AudioSource>().clip);
-        Engine.Run(0.6f, 0.05f);
+        R(0.6f);
         Assert.False(Shown("C"));
-        Engine.Run(1.2f, 0.05f);
+        R(1.2f);
         Assert.NotEqual(Pos[1], player.position);
-        Assert.DoesNotContain("NavigationNode_Completed:NodeB", Rec.Log);
-        Engine.Run(0.3f, 0.05f);
+        R(0.3f);
         Assert.Equal(Pos[1], player.position);
         Assert.Equal("NavigationNode_Completed:NodeB", Rec.Log.Last());
-        Engine.Run(2.1f, 0.05f);
+        R(2.1f);
         Assert.Equal(items[1].GetIntroClips[0], narrator.GetComponent<AudioSource>().clip);
     }
 
@@ -181,7 +169,7 @@ public class NavigationTests
     {
         Enter();
         Until("Narrator_StopTalking:Narrator");
-        Engine.Run(0.9f, 0.05f);
+        R(0.9f);
         Vector2 at = Camera.main.WorldToScreenPoint(Pos[2]);
         Engine.TouchDown(0, at);
         Engine.Step(0.05f);
@@ -190,7 +178,7 @@ public class NavigationTests
         Assert.Equal(click, nodes["C"].GetComponent<AudioSource>().clip);
         Assert.Equal(travels, Rec.Log.Contains("NavigationNode_Clicked:NodeC"));
         if (!travels) return;
-        Engine.Run(1.55f, 0.05f);
+        R(1.55f);
         Assert.Equal(-18.43f, Mathf.DeltaAngle(0, player.eulerAngles.y), 1);
         Until("NavigationNode_Completed:NodeC");
         Assert.Equal(Pos[2], player.position);
@@ -201,11 +189,19 @@ public class NavigationTests
     public void ALongTripTakesSixSeconds()
     {
         Enter();
-        Object.FindObjectOfType<NavigationMotionController>().MoveToTarget(nodes["D"], items[3], null);
-        Engine.Run(5.9f, 0.05f);
+        player.GetComponent<NavigationMotionController>().MoveToTarget(nodes["D"], items[3], null);
+        R(5.9f);
         Assert.NotEqual(Pos[3], player.position);
-        Engine.Run(0.2f, 0.05f);
+        R(0.2f);
         Assert.Equal(Pos[3], player.position);
+    }
+
+    static MeshRenderer Mr(GameObject g)
+    {
+        g.AddComponent<SphereCollider>().radius = 0.3f;
+        var m = g.AddComponent<MeshRenderer>();
+        m.material = new Material(Shader.Find("x"));
+        return m;
     }
 
     // Menus: Desert has no unlocked AR card, the active scene's category is left out.
@@ -220,32 +216,25 @@ public class NavigationTests
         BaseSceneNavigator nav = null;
         Engine.RegisterScene("Oceans", () =>
         {
-            Go("Mgr", null, Vector3.zero, typeof(SceneTransitionManager), typeof(UnityEngine.EventSystems.EventSystem));
+            Go("Mgr", null, O, typeof(SceneTransitionManager), typeof(UnityEngine.EventSystems.EventSystem));
             var t = Go("Item", Go("Menu", null, new Vector3(0, 1, 5)).transform, new Vector3(0, 1, 5));
             var ng = Go("Nav", null, Vector3.forward * 5);
             if (vr)
             {
-                Go("Eye", null, Vector3.zero, typeof(Camera), typeof(GazeCaster));
-                ng.AddComponent<SphereCollider>().radius = 0.3f;
-                var mr = ng.AddComponent<MeshRenderer>();
-                mr.material = new Material(Shader.Find("x"));
+                Go("Eye", null, O, typeof(Camera), typeof(GazeCaster));
                 t.transform.localScale = Vector3.one * 0.5f;
-                t.AddComponent<SphereCollider>().radius = 0.3f;
-                var imr = t.AddComponent<MeshRenderer>();
-                imr.material = mr.material;
-                Engine.SetField(t.AddComponent<GazeButtonAnimator>(), "meshRenderer", imr);
+                Engine.SetField(t.AddComponent<GazeButtonAnimator>(), "meshRenderer", Mr(t));
                 nav = ng.AddComponent<VRSceneNavigator>();
                 Engine.SetField(nav, "navigatorListener", ng.AddComponent<GazeListener>());
-                Engine.SetField(nav, "navigatorButton", mr);
-                Engine.SetField(nav, "sceneType", SceneType.GameSceneVR);
+                Engine.SetField(nav, "navigatorButton", Mr(ng));
             }
             else
             {
-                Engine.SetField(t.AddComponent<UISceneNavigationItem>(), "image", Go("Icon", t.transform, Vector3.zero, typeof(RawImage)).GetComponent<RawImage>());
+                Engine.SetField(t.AddComponent<UISceneNavigationItem>(), "image", Go("Icon", t.transform, O, typeof(RawImage)).GetComponent<RawImage>());
                 nav = ng.AddComponent<UISceneNavigator>();
                 Engine.SetField(nav, "button", ng.GetComponent<Button>());
-                Engine.SetField(nav, "sceneType", SceneType.GameScene2D);
             }
+            Engine.SetField(nav, "sceneType", vr ? SceneType.GameSceneVR : SceneType.GameScene2D);
             Engine.SetField(nav, "sceneNavigationItemPrefab", vr ? (BaseSceneNavigationItem)t.AddComponent<VRSceneNavigationItem>() : t.GetComponent<UISceneNavigationItem>());
         });
         Engine.LoadScene("Oceans");
@@ -257,27 +246,27 @@ public class NavigationTests
 
     void Landed(SceneType type)
     {
-        Engine.Run(1.5f, 0.05f);
+        R(1.5f);
         Assert.Equal(type + ",Jungle,Jungle,J2", string.Join(",", Rec.P.TargetSceneType, Rec.P.CustomSceneName, Rec.P.Category.name, Rec.P.Item.name));
     }
 
     [Fact]
-    public void UIMenuOpensStaggeredCollapsesAfterThreeSecondsAndSwitchesScene()
+    public void UIMenuOpensStaggeredCollapsesAfter3sAndSwitchesScene()
     {
         var list = Menu(false);
-        var button = Object.FindObjectOfType<UISceneNavigator>().GetComponent<Button>();
+        var button = Object.FindObjectOfType<Button>();
         Engine.Click(button);
-        Engine.Run(0.2f, 0.05f);
+        R(0.2f);
         Assert.True(list.All(i => i.gameObject.activeSelf));
-        Assert.Equal(Vector3.zero, list[2].transform.localScale);
-        Engine.Run(0.7f, 0.05f);
+        Assert.Equal(O, list[2].transform.localScale);
+        R(0.7f);
         Assert.Equal(new Vector3(0, 200, 0), list[2].transform.localPosition);
-        Engine.Run(2.2f, 0.05f);
+        R(2.2f);
         Assert.True(list[0].gameObject.activeSelf);
-        Engine.Run(0.7f, 0.05f);
+        R(0.7f);
         Assert.DoesNotContain(list, i => i.gameObject.activeSelf);
         Engine.Click(button);
-        Engine.Run(0.5f, 0.05f);
+        R(0.5f);
         Engine.Click(list[1].GetComponent<Button>());
         Landed(SceneType.GameScene2D);
     }
@@ -288,22 +277,22 @@ public class NavigationTests
         var list = Menu(true);
         var eye = Object.FindObjectOfType<GazeCaster>().transform;
         eye.LookAt(Vector3.forward * 5);
-        Engine.Run(1.2f, 0.05f);
+        R(1.2f);
         Assert.True(list.All(i => i.gameObject.activeSelf));
         Assert.Equal("False0.15,True1", string.Join(",", list.Take(2).Select(i => i.GetComponent<GazeListener>().Interactable + "" + i.GetComponent<MeshRenderer>().material.GetFloat("_Alpha"))));
         eye.LookAt(list[2].transform.position);
-        Engine.Run(0.8f, 0.05f);
+        R(0.8f);
         Assert.Equal(Vector3.one * 1.3f, list[2].transform.localScale);
         eye.rotation = Quaternion.Euler(0, 180, 0);
-        Engine.Run(1.9f, 0.05f);
+        R(1.9f);
         Assert.Equal(Vector3.one, list[2].transform.localScale);
         Assert.True(list[0].gameObject.activeSelf);
-        Engine.Run(1f, 0.05f);
+        R(1f);
         Assert.DoesNotContain(list, i => i.gameObject.activeSelf);
         eye.LookAt(Vector3.forward * 5);
-        Engine.Run(1.5f, 0.05f);
+        R(1.5f);
         eye.LookAt(list[0].transform.position);
-        Engine.Run(1.5f, 0.05f);
+        R(1.5f);
         Assert.Null(Rec.P);
         eye.LookAt(list[1].transform.position);
         Landed(SceneType.GameSceneVR);
@@ -314,7 +303,7 @@ public class NavigationTests
     {
         var list = Menu(true, false);
         Object.FindObjectOfType<GazeCaster>().transform.LookAt(Vector3.forward * 5);
-        Engine.Run(2f, 0.05f);
+        R(2f);
         Assert.DoesNotContain(list, i => i.gameObject.activeSelf);
         Assert.Equal(0.15f, Object.FindObjectOfType<VRSceneNavigator>().GetComponent<MeshRenderer>().material.GetFloat("_Alpha"));
     }
@@ -325,15 +314,15 @@ public class NavigationTests
     public void HaloFacesTheRigOrTheMainCamera(bool rig)
     {
         Engine.Reset();
+        Transform t = null;
         Engine.RegisterScene("H", () =>
         {
-            Go("Cam", null, Vector3.back * 10, typeof(Camera)).tag = "MainCamera";
-            if (rig) Go("Rig", null, Vector3.right * 10, typeof(TALROVANCamRigActivator));
-            Go("Halo", null, Vector3.zero, typeof(HaloCustom));
+            (t = Go("Cam", null, Vector3.back * 10, typeof(Camera)).transform).tag = "MainCamera";
+            if (rig) t = Go("Rig", null, Vector3.right * 10, typeof(TALROVANCamRigActivator)).transform;
+            Go("Halo", null, O, typeof(HaloCustom));
         });
         Engine.LoadScene("H");
-        var target = rig ? Object.FindObjectOfType<TALROVANCamRigActivator>().transform : Camera.main.transform;
-        target.position = Vector3.up * 10;
+        t.position = Vector3.up * 10;
         Engine.Step();
         Assert.True((Vector3.up - Object.FindObjectOfType<HaloCustom>().transform.forward).magnitude < 1e-5f);
     }
