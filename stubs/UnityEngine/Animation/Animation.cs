@@ -167,12 +167,6 @@ namespace UnityEngine
         /// <summary>Seconds since the start of the clip.</summary>
         public float time { get; set; }
 
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
-
         public float weight { get; set; }
 
         public WrapMode wrapMode { get; set; }

@@ -55,8 +55,5 @@ namespace UnityEngine
             Values.Clear();
         }
 
-        public static void Save()
-        {
-        }
     }
 }

@@ -68,11 +68,6 @@ namespace UnityEngine
             get { return gyroscope; }
         }
 
-        public static Touch GetTouch(int index)
-        {
-            return active[index];
-        }
-
         public static bool GetMouseButton(int button)
         {
             return held[button];

@@ -35,19 +35,5 @@ namespace UnityEngine
             int layer;
             return layerName != null && layers.TryGetValue(layerName, out layer) ? layer : -1;
         }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int result = 0;
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer >= 0)
-                {
-                    result |= 1 << layer;
-                }
-            }
-            return result;
-        }
     }
 }

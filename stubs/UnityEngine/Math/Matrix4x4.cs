@@ -82,16 +82,6 @@ namespace UnityEngine
 
         public static Matrix4x4 Scale(Vector3 vector) => new Matrix4x4 { m00 = vector.x, m11 = vector.y, m22 = vector.z, m33 = 1f };
 
-        /// <summary>Translation, rotation and scale: a point is scaled, then rotated, then moved.</summary>
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            Vector3 c0 = q * new Vector3(s.x, 0f, 0f);
-            Vector3 c1 = q * new Vector3(0f, s.y, 0f);
-            Vector3 c2 = q * new Vector3(0f, 0f, s.z);
-            return new Matrix4x4(new Vector4(c0.x, c0.y, c0.z, 0f), new Vector4(c1.x, c1.y, c1.z, 0f),
-                new Vector4(c2.x, c2.y, c2.z, 0f), new Vector4(pos.x, pos.y, pos.z, 1f));
-        }
-
         /// <summary>OpenGL-style perspective projection (clip z -1..1, camera looking down -z); fov is vertical, in degrees.</summary>
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {
@@ -129,23 +119,5 @@ namespace UnityEngine
                 m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
         }
 
-        /// <summary>Transforms a point, dividing by the resulting w (projective).</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector4 r = this * new Vector4(point.x, point.y, point.z, 1f);
-            return new Vector3(r.x / r.w, r.y / r.w, r.z / r.w);
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            Vector4 r = this * new Vector4(point.x, point.y, point.z, 1f);
-            return new Vector3(r.x, r.y, r.z);
-        }
-
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            Vector4 r = this * new Vector4(vector.x, vector.y, vector.z, 0f);
-            return new Vector3(r.x, r.y, r.z);
-        }
     }
 }

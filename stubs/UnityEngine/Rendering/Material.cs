@@ -40,12 +40,6 @@ namespace UnityEngine
             set { SetTexture("_MainTex", value); }
         }
 
-        /// <summary>True once the property has a value (the stand-in's shaders declare no properties).</summary>
-        public bool HasProperty(string name)
-        {
-            return floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
-        }
-
         public void SetFloat(string name, float value)
         {
             floats[name] = value;
