@@ -40,6 +40,7 @@ public class ARGyroCamera : MonoBehaviour
         if (moverTransform == null)
         {
             Debug.LogError("ARGyroCamera ERROR: moverTransform null");
+            enabled = false;
             return;
         }
 

@@ -166,7 +166,7 @@ public class GameSceneUI : MonoBehaviour, ITransitionEventListener
 		{
 			// A screen-space camera canvas at plane distance 1 sits in front of the 360 view.
 			Camera camera = Camera.main;
-			Canvas canvas = container360.GetComponentInChildren<Canvas>();
+			Canvas canvas = container360.GetComponentInChildren<Canvas>(true);
 			if (canvas != null && camera != null)
 			{
 				canvas.worldCamera = camera;

@@ -12,6 +12,7 @@ using DG.Tweening;
 public class UITutorialFade : MonoBehaviour
 {
     private Image img;
+    private float alpha;
     [SerializeField] private bool playOnStart = true;
     [SerializeField] private float startupDelay = 3f;
     [SerializeField] private float showDuration = 4f;
@@ -20,6 +21,8 @@ public class UITutorialFade : MonoBehaviour
     void Start()
     {
         img = GetComponentInChildren<Image>(true);
+        // Keeps the authored alpha as the fade-in target, because each play sets alpha to 0.
+        alpha = img.color.a;
         // The image is hidden before any delay so it never shows at full alpha before the fade-in.
         img.enabled = false;
         
@@ -33,8 +36,6 @@ public class UITutorialFade : MonoBehaviour
 
     private IEnumerator HandleFadeOverTime()
     {
-        // Keeps the authored alpha as the fade-in target, because the next step sets alpha to 0.
-        float alpha = img.color.a;
         yield return new WaitForSeconds(startupDelay);
         img.enabled = true;
         img.color = new Color(img.color.r, img.color.g, img.color.b, 0);

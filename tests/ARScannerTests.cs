@@ -167,6 +167,23 @@ public class ARScannerTests
     }
 
     [Fact]
+    public void TutorialHint_ReplayedWhenTheCardIsFoundAgain_FadesInToItsAuthoredAlpha()
+    {
+        Engine.Reset();
+        BuildScanner("Card1");
+        items[0].IsUnlocked = true;
+        var hint = UnityEngine.Object.FindObjectOfType<UITutorialFade>().GetComponent<Image>();
+        See(0, true);
+        Run(7.5f);
+        Assert.False(hint.enabled);
+        See(0, false);
+        See(0, true);
+        Run(3.2f);
+        Assert.True(hint.enabled);
+        Assert.Equal(1f, hint.color.a, 2);
+    }
+
+    [Fact]
     public void LosingTargetBeforeTheDelay_CancelsTheReveal()
     {
         Engine.Reset();
@@ -258,6 +275,18 @@ public class ARScannerTests
         Pose(t, 90, 20, 90, 20);
         Assert.True(Off(t, 20, 30) < 0.1f);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void GyroCamera_WithoutItsMover_LogsOneErrorAndTurnsOff()
+    {
+        Engine.Reset();
+        Engine.SetSensors(true, true);
+        ARGyroCamera gyro = null;
+        Scene(() => gyro = new GameObject("ARCamera", typeof(Camera)).AddComponent<ARGyroCamera>());
+        Run(0.2f);
+        Assert.Equal(new[] { "ARGyroCamera ERROR: moverTransform null" }, Engine.Errors);
+        Assert.False(gyro.enabled);
     }
 
     [Fact]

@@ -194,6 +194,16 @@ public class GameSceneTests
     }
 
     [Fact]
+    public void Canvas360_InTheFlatScene_DrawsThroughTheMainCameraAtPlaneDistance1()
+    {
+        Engine.Reset();
+        Boot(SceneType.GameScene2D);
+        Canvas canvas = ui360.GetComponent<Canvas>();
+        Assert.Same(Camera.main, canvas.worldCamera);
+        Assert.Equal(1f, canvas.planeDistance);
+    }
+
+    [Fact]
     public void Overlays_HideWhileTheTransitionCovers_AndComeBack()
     {
         Engine.Reset();

@@ -4,5 +4,10 @@ namespace UnityEngine.PostProcessing
     public class PostProcessingBehaviour : MonoBehaviour
     {
         public PostProcessingProfile profile;
+
+        private void OnRenderImage(RenderTexture source, RenderTexture destination)
+        {
+            Graphics.Blit(source, destination);
+        }
     }
 }

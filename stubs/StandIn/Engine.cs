@@ -1122,6 +1122,8 @@ namespace StandIn
             if (first)
             {
                 initialStatics = new Dictionary<FieldInfo, object>();
+                // Loaded here so the first Reset records the game's statics even before any game type was used.
+                Assembly.Load("Assembly-CSharp");
             }
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Assembly-CSharp"))
             {
