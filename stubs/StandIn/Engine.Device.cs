@@ -43,12 +43,6 @@ namespace StandIn
             Input.Queue(Input.Kind.MouseUp, button, position);
         }
 
-        /// <summary>The mouse moves to the position.</summary>
-        public static void MouseMove(Vector2 position)
-        {
-            Input.Queue(Input.Kind.MouseMove, 0, position);
-        }
-
         /// <summary>A key is pressed: GetKeyDown is true for the next frame only.</summary>
         public static void PressKey(KeyCode key)
         {

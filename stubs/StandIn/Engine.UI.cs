@@ -21,42 +21,10 @@ namespace StandIn
             {
                 return;
             }
-            var data = new PointerEventData(system) { position = button.transform.position, pressPosition = button.transform.position };
+            var data = new PointerEventData(system) { position = button.transform.position };
             SendUI<IPointerDownHandler>(button.gameObject, h => h.OnPointerDown(data));
             SendUI<IPointerUpHandler>(button.gameObject, h => h.OnPointerUp(data));
             SendUI<IPointerClickHandler>(button.gameObject, h => h.OnPointerClick(data));
-        }
-
-        /// <summary>
-        /// A tap at a screen position: the topmost UI graphic there (EventSystem.RaycastAll) gets
-        /// pointer down and up, and the nearest object from it upwards with a click handler gets
-        /// the click, as the input module sends them. Returns that object, or null.
-        /// </summary>
-        public static GameObject ClickAt(Vector2 screenPosition)
-        {
-            EventSystem system = UIEventSystem("ClickAt");
-            if (system == null)
-            {
-                return null;
-            }
-            var data = new PointerEventData(system) { position = screenPosition, pressPosition = screenPosition };
-            var hits = new List<RaycastResult>();
-            system.RaycastAll(data, hits);
-            if (hits.Count == 0)
-            {
-                return null;
-            }
-            GameObject clickTarget = UIHandlerFor<IPointerClickHandler>(hits[0].gameObject);
-            GameObject pressed = UIHandlerFor<IPointerDownHandler>(hits[0].gameObject);
-            SendUI<IPointerDownHandler>(pressed, h => h.OnPointerDown(data));
-            pressed = pressed ?? clickTarget;
-            SendUI<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
-            if (pressed == null || pressed != clickTarget)
-            {
-                return null;
-            }
-            SendUI<IPointerClickHandler>(clickTarget, h => h.OnPointerClick(data));
-            return clickTarget;
         }
 
         /// <summary>
@@ -73,10 +41,9 @@ namespace StandIn
             {
                 return;
             }
-            var data = new PointerEventData(system) { position = position, pressPosition = position };
+            var data = new PointerEventData(system) { position = position };
             UIDrags.Open[target] = new KeyValuePair<GameObject, PointerEventData>(handler, data);
             SendUI<IBeginDragHandler>(handler, h => h.OnBeginDrag(data));
-            data.dragging = true;
         }
 
         /// <summary>Moves the drag begun on the target to a screen position: OnDrag with the position and the delta since the last event.</summary>
@@ -106,7 +73,6 @@ namespace StandIn
             data.delta = position - data.position;
             data.position = position;
             SendUI<IEndDragHandler>(drag.Key, h => h.OnEndDrag(data));
-            data.dragging = false;
         }
 
         /// <summary>

@@ -339,12 +339,12 @@ namespace StandIn
             return all;
         }
 
-        internal static IEnumerable<Object> Assets(string path, bool all)
+        internal static IEnumerable<Object> Assets(string path)
         {
             path = path.Trim('/');
             foreach (var entry in resources)
             {
-                bool match = entry.Key == path || (all && (path.Length == 0 || entry.Key.StartsWith(path + "/")));
+                bool match = entry.Key == path || path.Length == 0 || entry.Key.StartsWith(path + "/");
                 if (match && !entry.Value.destroyed)
                 {
                     yield return entry.Value;

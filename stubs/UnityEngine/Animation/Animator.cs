@@ -21,12 +21,6 @@ namespace UnityEngine
             (integers ?? (integers = new Dictionary<string, int>()))[name] = value;
         }
 
-        public int GetInteger(string name)
-        {
-            int value;
-            return integers != null && integers.TryGetValue(name, out value) ? value : 0;
-        }
-
         public void SetBool(string name, bool value)
         {
             (bools ?? (bools = new Dictionary<string, bool>()))[name] = value;

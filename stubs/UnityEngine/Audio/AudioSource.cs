@@ -40,24 +40,10 @@ namespace UnityEngine
             set { volumeValue = Mathf.Clamp01(value); }
         }
 
-        /// <summary>Playback speed; the clip ends after length / |pitch| seconds.</summary>
-        public float pitch
-        {
-            get { return pitchValue; }
-            set { pitchValue = value; }
-        }
-
         public bool loop
         {
             get { return loopValue; }
             set { loopValue = value; }
-        }
-
-        /// <summary>When set, the clip plays each time the source is enabled (Unity's default: true).</summary>
-        public bool playOnAwake
-        {
-            get { return playOnAwakeValue; }
-            set { playOnAwakeValue = value; }
         }
 
         public float spatialBlend

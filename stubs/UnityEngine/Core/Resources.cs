@@ -7,14 +7,9 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        public static T Load<T>(string path) where T : Object
-        {
-            return Engine.Assets(path, false).OfType<T>().FirstOrDefault();
-        }
-
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            return Engine.Assets(path, true).OfType<T>().ToArray();
+            return Engine.Assets(path).OfType<T>().ToArray();
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object

@@ -19,10 +19,6 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Movement since the previous event of the same gesture.</summary>
         public Vector2 delta { get; set; }
-
-        public Vector2 pressPosition { get; set; }
-
-        public bool dragging { get; set; }
     }
 
     public struct RaycastResult

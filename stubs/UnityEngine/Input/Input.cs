@@ -13,7 +13,6 @@ namespace UnityEngine
             TouchMove,
             TouchUp,
             MouseDown,
-            MouseMove,
             MouseUp,
             Key
         }
@@ -149,7 +148,7 @@ namespace UnityEngine
                     case Kind.TouchDown:
                         if (index < 0 && (multiTouchEnabled || active.Count == 0))
                         {
-                            active.Add(new Touch { fingerId = e.id, position = e.position, phase = TouchPhase.Began, tapCount = 1 });
+                            active.Add(new Touch { fingerId = e.id, position = e.position, phase = TouchPhase.Began });
                             changed.Add(channel);
                         }
                         break;
@@ -184,9 +183,6 @@ namespace UnityEngine
                             up[e.id] = true;
                             changed.Add(channel);
                         }
-                        break;
-                    case Kind.MouseMove:
-                        mouse = e.position;
                         break;
                 }
             }
@@ -265,8 +261,6 @@ namespace UnityEngine
         public Vector2 deltaPosition { get; set; }
 
         public TouchPhase phase { get; set; }
-
-        public int tapCount { get; set; }
     }
 
     public enum TouchPhase

@@ -1,6 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI): ScrollRect, content dragged and flung within a view, with normalized positions.
 using System;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -13,11 +12,6 @@ namespace UnityEngine.UI
             Unrestricted,
             Elastic,
             Clamped
-        }
-
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
         }
 
         public RectTransform content;
@@ -36,8 +30,6 @@ namespace UnityEngine.UI
         /// <summary>The visible area; this object's own rectangle when unset.</summary>
         public RectTransform viewport;
 
-        public ScrollRectEvent onValueChanged = new ScrollRectEvent();
-
         /// <summary>Content speed in units per second.</summary>
         [field: NonSerialized]
         public Vector2 velocity { get; set; }
@@ -46,8 +38,6 @@ namespace UnityEngine.UI
         [NonSerialized] private Vector2 pointerStart;
         [NonSerialized] private Vector2 contentStart;
         [NonSerialized] private Vector2 prevPosition;
-        [NonSerialized] private Rect prevContentBounds;
-        [NonSerialized] private Rect prevViewBounds;
 
         /// <summary>
         /// 0 when the content's left (bottom) edge is at the view's left (bottom) edge, 1 when its
@@ -66,16 +56,6 @@ namespace UnityEngine.UI
         {
             get { return GetNormalizedPosition(1); }
             set { SetNormalizedPosition(value, 1); }
-        }
-
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set
-            {
-                SetNormalizedPosition(value.x, 0);
-                SetNormalizedPosition(value.y, 1);
-            }
         }
 
         private RectTransform viewRect
@@ -174,16 +154,7 @@ namespace UnityEngine.UI
                 Vector2 moved = (content.anchoredPosition - prevPosition) / dt;
                 velocity = Vector2.Lerp(velocity, moved, dt * 10f);
             }
-            Rect viewBounds;
-            Rect contentBounds;
-            GetBounds(out viewBounds, out contentBounds);
-            if (content.anchoredPosition != prevPosition || viewBounds != prevViewBounds || contentBounds != prevContentBounds)
-            {
-                prevPosition = content.anchoredPosition;
-                prevViewBounds = viewBounds;
-                prevContentBounds = contentBounds;
-                onValueChanged.Invoke(normalizedPosition);
-            }
+            prevPosition = content.anchoredPosition;
         }
 
         private float GetNormalizedPosition(int axis)
