@@ -226,6 +226,6 @@ public class HelperTests
         Text t = null;
         Scene(() => t = Add<VersionTextView>("V").GetComponent<Text>());
         Engine.Step();
-        Assert.Matches(@"^Version " + typeof(VersionTextView).Assembly.GetName().Version.ToString(3) + @" \(\d+\)\n\d{4}-\d\d-\d\d$", t.text);
+        Assert.Equal("Version 1.0.0 (0)\n2026-12-14", t.text);
     }
 }

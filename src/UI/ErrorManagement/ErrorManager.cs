@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace UI.ErrorManagement
@@ -18,7 +19,7 @@ namespace UI.ErrorManagement
         [SerializeField]
         private GameObject SmallDevicePrefab;
 
-        private readonly System.Collections.Generic.List<GameObject> openPrompts = new System.Collections.Generic.List<GameObject>();
+        private readonly List<GameObject> openPrompts = new List<GameObject>();
 
         private ErrorManager()
         {
