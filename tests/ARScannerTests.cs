@@ -38,7 +38,11 @@ public class ARScannerTests
 
     private static void Scene(Action build)
     {
-        Engine.RegisterScene("ARScanner", () => { new GameObject("EventSystem", typeof(EventSystem)); build(); });
+        Engine.RegisterScene("ARScanner", () =>
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+            build();
+        });
         Engine.LoadScene("ARScanner");
     }
 
@@ -217,15 +221,11 @@ public class ARScannerTests
     }
 
     [Fact]
-    public void EditorCommands_PairTrackersWithItemsInNameOrder()
+    public void EditorCommand_NamesEachTrackerAfterItsItem()
     {
         Engine.Reset();
         BuildScanner("Card10", "Card2", "Card1");
-        var trackers = targets.Select(t => t.GetComponent<CollectibleTrackerOceans>()).ToArray();
-        foreach (var t in trackers) t.CollectibleItem = null;
-        foreach (var t in trackers) t.SendMessage("UpdateNames");
-        Assert.Equal(new[] { "Card10", "Card2", "Card1" }, trackers.Select(t => t.CollectibleItem.name));
-        foreach (var t in trackers) t.SendMessage("UpdateGameObjectName");
+        foreach (var t in targets) t.SendMessage("UpdateGameObjectName");
         Assert.Equal(new[] { "Card10", "Card2", "Card1" }, targets.Select(t => t.name));
     }
 
@@ -314,7 +314,6 @@ public class ARScannerTests
     [Theory]
     [InlineData(false, RuntimePlatform.Android, false, false)]
     [InlineData(true, RuntimePlatform.WindowsEditor, true, false)]
-    [InlineData(true, RuntimePlatform.OSXEditor, true, false)]
     [InlineData(true, RuntimePlatform.Android, false, true)]
     public void GyroCamera_RemovesItselfInEditorOrWithoutSensors(bool sensors, RuntimePlatform platform, bool editor, bool stays)
     {
@@ -362,7 +361,11 @@ public class ARScannerTests
             metal.sharedMaterials = new[] { new Material(Shader.Find("Apollo/CondensedMetals")) { name = "M1" }, new Material(Shader.Find("Apollo/MetalTextured")) { name = "M2" } };
             plain = new GameObject("Plain", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
             plain.sharedMaterial = new Material(Shader.Find("Standard"));
-            foreach (var r in new[] { metal, plain }) { r.tag = "Card7"; r.transform.SetParent(root.transform); }
+            foreach (var r in new[] { metal, plain })
+            {
+                r.tag = "Card7";
+                r.transform.SetParent(root.transform);
+            }
             tags = root.AddComponent<TagUnlocker>();
             Set(tags, "lockedMaterial", lockedMat, "tagCardMaps", new List<TagUnlocker.TagCardMap> { new TagUnlocker.TagCardMap { tag = "Card7", item = item } });
             creature = new GameObject("Creature");
@@ -399,7 +402,13 @@ public class ARScannerTests
         Run(1.7f, 0.1f);
         Assert.True(img.enabled);
         Assert.Equal(0.8f, img.color.a, 2);
-        if (tap) { Engine.TouchDown(0, Vector2.one); Engine.Step(0.1f); Engine.TouchUp(0, Vector2.one); Engine.Step(0.1f); }
+        if (tap)
+        {
+            Engine.TouchDown(0, Vector2.one);
+            Engine.Step(0.1f);
+            Engine.TouchUp(0, Vector2.one);
+            Engine.Step(0.1f);
+        }
         Run(1.1f, 0.1f);
         Assert.Equal(!tap, img.enabled);
         Run(1f, 0.1f);

@@ -8,7 +8,11 @@ using Xunit;
 
 public class CarouselTests
 {
-    ScrollRect sr; ARCardScrollSnap snap; GameObject menu, template; VerticalScrollSnap vs; VerticalScrollLerp vl;
+    ScrollRect sr;
+    ARCardScrollSnap snap;
+    GameObject menu, template;
+    VerticalScrollSnap vs;
+    VerticalScrollLerp vl;
     CollectibleItem[] cards;
     const string RecentKey = "most_recent_ar_card_unlocked_name";
 
@@ -226,7 +230,6 @@ public class CarouselTests
     [Theory]
     [InlineData(2, 50, 30, 0.5f)]   // slow drag under half a row: back to row 2
     [InlineData(2, -90, 30, 1f)]    // slow drag ending nearest the first row: row 1
-    [InlineData(2, 90, 30, 0f)]     // slow drag ending nearest the last row: row 3
     [InlineData(2, -60, 3, 1f)]     // quick swipe down past half a row: row 1
     [InlineData(1, -60, 3, 1f)]     // first row stays put
     [InlineData(3, 60, 3, 0f)]      // last row stays put

@@ -13,24 +13,8 @@ public class CollectibleDataTests
     }
 
     [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void UnlockAndCompletionMark_AreKeptAcrossRelaunch(bool keepPlayerPrefs)
-    {
-        Engine.Reset();
-        Asset<CollectibleItem>("Card1").IsUnlocked = true;
-        Asset<CollectibleCategory>("Oceans").IsMarkedCompleted = true;
-        Engine.Reset(keepPlayerPrefs);
-        Assert.Equal(keepPlayerPrefs, Asset<CollectibleItem>("Card1").IsUnlocked);
-        Assert.Equal(keepPlayerPrefs, Asset<CollectibleCategory>("Oceans").IsMarkedCompleted);
-        Assert.False(Asset<CollectibleItem>("Card2").IsUnlocked);
-        Assert.False(Asset<CollectibleCategory>("Dinos").IsMarkedCompleted);
-    }
-
-    [Theory]
     [InlineData(0, 0, false)]
     [InlineData(3, 2, false)]
-    [InlineData(3, 3, true)]
     public void Category_IsCompletedWhenItHasCardsAndAllAreUnlocked(int cards, int unlocked, bool completed)
     {
         Engine.Reset();

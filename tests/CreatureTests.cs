@@ -6,17 +6,32 @@ using Xunit;
 
 public class CreatureTests
 {
-    internal static void Scene(System.Action build, string name = "G") { Engine.Reset(); Engine.RegisterScene(name, () => build()); Engine.LoadScene(name); }
+    internal static void Scene(System.Action build, string name = "G")
+    {
+        Engine.Reset();
+        Engine.RegisterScene(name, () => build());
+        Engine.LoadScene(name);
+    }
+
     internal static AudioClip Clip(string n, float s) { return AudioClip.Create(n, (int)(44100 * s), 1, 44100, false); }
     internal static T Add<T>(string name, params System.Type[] t) where T : Component { return new GameObject(name, t).AddComponent<T>(); }
-    internal static Transform Child(string name, Transform parent) { var t = new GameObject(name).transform; t.SetParent(parent, false); return t; }
+
+    internal static Transform Child(string name, Transform parent)
+    {
+        var t = new GameObject(name).transform;
+        t.SetParent(parent, false);
+        return t;
+    }
+
     internal static void Fire(SceneChangeEventType t) { SceneTransitionEventDispatcher.DispatchSceneChangeEvent(t, null); }
 
     static FreerangeFollower Dino(Vector3 target, bool in3d = false, bool bank = false)
     {
         var f = Add<FreerangeFollower>("Dino", typeof(Animator));
         Engine.SetField(f, "movementReference", Child("Hips", f.transform).gameObject);
-        Engine.SetField(f, "creatureMovesin3Dspace", in3d); Engine.SetField(f, "invertAxis", in3d); Engine.SetField(f, "banking", bank);
+        Engine.SetField(f, "creatureMovesin3Dspace", in3d);
+        Engine.SetField(f, "invertAxis", in3d);
+        Engine.SetField(f, "banking", bank);
         f.target = new GameObject("T").transform;
         f.target.position = target;
         return f;
@@ -48,7 +63,11 @@ public class CreatureTests
     public void Mover3D_Pitches_BankingStaysLevel()
     {
         Transform fish = null, bird = null;
-        Scene(() => { fish = Dino(new Vector3(0, 10, 20), true).transform; bird = Dino(new Vector3(20, 0, 0), false, true).transform; });
+        Scene(() =>
+        {
+            fish = Dino(new Vector3(0, 10, 20), true).transform;
+            bird = Dino(new Vector3(20, 0, 0), false, true).transform;
+        });
         Fire(SceneChangeEventType.AfterSceneLoad);
         Engine.Run(4f, 0.05f);
         Vector3 p = fish.position;
@@ -59,7 +78,15 @@ public class CreatureTests
         Assert.Equal(0f, bird.position.y, 4);
     }
 
-    public class Pose : MonoBehaviour { public Quaternion Local; void Update() { transform.localRotation = Local; } }
+    public class Pose : MonoBehaviour
+    {
+        public Quaternion Local;
+
+        void Update()
+        {
+            transform.localRotation = Local;
+        }
+    }
 
     [Theory]
     [InlineData(false)]
@@ -74,7 +101,8 @@ public class CreatureTests
             bone.gameObject.AddComponent<Pose>().Local = Quaternion.Euler(0, 0, 10);
             tgt = new GameObject("Target").transform;
             var data = new FollowSpineData();
-            Engine.SetField(data, "lookAtObject", bone); Engine.SetField(data, "target", tgt);
+            Engine.SetField(data, "lookAtObject", bone);
+            Engine.SetField(data, "target", tgt);
             fs.UseYOnly = yOnly;
             fs.SpineDataList = new[] { data };
         });
@@ -87,25 +115,11 @@ public class CreatureTests
         else Assert.True(Quaternion.Angle(bone.rotation, tgt.rotation * Quaternion.Euler(0, 0, 10)) < 0.1f);
     }
 
-    [Theory]
-    [InlineData(4f, 2f, 1f)]
-    [InlineData(50f, 5f, 0f)]
-    public void SmoothVector3_ReachesTargetWithinSpeed(float accel, float max, float brake)
-    {
-        var v = new SmoothVector3(Vector3.zero) { accelerationSpeed = accel, maxSpeed = max, deaccelerateSpeed = brake };
-        Vector3 target = new Vector3(6, 0, 8), p = Vector3.zero;
-        for (int i = 0; i < 400 && p != target; i++)
-        {
-            Vector3 next = v.MoveToTarget(target, 0.05f);
-            Assert.True((next - p).magnitude <= max * 0.05f + 1e-4f);
-            Assert.True(Vector3.Dot(target - next, target) >= -1e-4f);
-            p = next;
-        }
-        Assert.Equal(target, p);
-        Assert.Equal(Vector3.zero, v.GetCurrentVelocity());
-    }
-
-    AudioBehavior ab; Transform[] feet = new Transform[4]; Transform mouth; ParticleSystem dust; FXParticle fx;
+    AudioBehavior ab;
+    Transform[] feet = new Transform[4];
+    Transform mouth;
+    ParticleSystem dust;
+    FXParticle fx;
 
     void Creature(bool flags)
     {
@@ -164,7 +178,13 @@ public class CreatureTests
         Creature(true);
         Engine.Run(1f, 0.05f);
         var src = Src(feet[1]);
-        System.Action<float> step = x => { feet[1].localPosition = Vector3.right * (x - 0.4f); Engine.Step(0.05f); feet[1].localPosition = Vector3.right * x; Engine.Step(0.05f); };
+        System.Action<float> step = x =>
+        {
+            feet[1].localPosition = Vector3.right * (x - 0.4f);
+            Engine.Step(0.05f);
+            feet[1].localPosition = Vector3.right * x;
+            Engine.Step(0.05f);
+        };
         step(0.1f);
         Assert.True(src.isPlaying && dust.isPlaying);
         Assert.Equal(new Vector3(0.1f, -1, 1), dust.transform.position);

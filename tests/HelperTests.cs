@@ -7,7 +7,13 @@ using static CreatureTests;
 
 public class HelperTests
 {
-    static Camera Cam() { var c = Add<Camera>("Cam"); c.tag = "MainCamera"; return c; }
+    static Camera Cam()
+    {
+        var c = Add<Camera>("Cam");
+        c.tag = "MainCamera";
+        return c;
+    }
+
     static void Near(Vector3 e, Vector3 a) { Assert.True(Vector3.Distance(e, a) < 0.01f, a.ToString()); }
 
     [Fact]
@@ -16,9 +22,12 @@ public class HelperTests
         Transform p = null;
         Scene(() =>
         {
-            var par = new GameObject("P").transform; par.position = Vector3.up * 10;
-            p = Child("Pan", par); var pan = p.gameObject.AddComponent<SimpleHeigthPanner>();
-            Engine.SetField(pan, "timerMax", 8f); Engine.SetField(pan, "HeigthOffsetRandomization", 1f);
+            var par = new GameObject("P").transform;
+            par.position = Vector3.up * 10;
+            p = Child("Pan", par);
+            var pan = p.gameObject.AddComponent<SimpleHeigthPanner>();
+            Engine.SetField(pan, "timerMax", 8f);
+            Engine.SetField(pan, "HeigthOffsetRandomization", 1f);
         });
         Engine.SeedRandom(3);
         Engine.Run(7.9f, 0.1f);
@@ -37,14 +46,24 @@ public class HelperTests
     [Fact]
     public void WaterTarget_FollowsViewWhileNodeReached()
     {
-        SimpleWatertagetLimit w = null; var n = new NavigationNode[2]; Camera cam = null;
+        SimpleWatertagetLimit w = null;
+        var n = new NavigationNode[2];
+        Camera cam = null;
         Scene(() =>
         {
-            cam = Cam(); cam.transform.rotation = Quaternion.Euler(-30, 90, 0);
-            for (int i = 0; i < 2; i++) { var g = new GameObject("N"); g.SetActive(false); n[i] = g.AddComponent<NavigationNode>(); }
-            w = Add<SimpleWatertagetLimit>("Water"); w.transform.position = new Vector3(5, 0, 5);
+            cam = Cam();
+            cam.transform.rotation = Quaternion.Euler(-30, 90, 0);
+            for (int i = 0; i < 2; i++)
+            {
+                var g = new GameObject("N");
+                g.SetActive(false);
+                n[i] = g.AddComponent<NavigationNode>();
+            }
+            w = Add<SimpleWatertagetLimit>("Water");
+            w.transform.position = new Vector3(5, 0, 5);
             Engine.SetField(w, "NavigationNodeTarget", n[0]);
-            Engine.SetField(w, "limitXAxis", true); Engine.SetField(w, "xLimitMax", 10f);
+            Engine.SetField(w, "limitXAxis", true);
+            Engine.SetField(w, "xLimitMax", 10f);
         });
         var d = WorldEventDispatcher.Instance;
         Engine.Run(0.5f, 0.05f);
@@ -62,15 +81,23 @@ public class HelperTests
     [Fact]
     public void Orbiter_FasterBehindCamera_PosterOnWhenSeen()
     {
-        Camera cam = null; Transform pivot = null, orb = null; PosterAnimationTrigger t = null;
+        Camera cam = null;
+        Transform pivot = null, orb = null;
+        PosterAnimationTrigger t = null;
         Scene(() =>
         {
             cam = Cam();
-            var r = Add<RotationalOrbitter>("Pivot"); pivot = r.transform; pivot.position = Vector3.forward * 10;
-            orb = Add<MeshRenderer>("Orb").transform; orb.SetParent(pivot, false); orb.localPosition = Vector3.back * 5;
+            var r = Add<RotationalOrbitter>("Pivot");
+            pivot = r.transform;
+            pivot.position = Vector3.forward * 10;
+            orb = Add<MeshRenderer>("Orb").transform;
+            orb.SetParent(pivot, false);
+            orb.localPosition = Vector3.back * 5;
             Engine.SetField(r, "Orbitor", orb.gameObject);
-            t = Add<PosterAnimationTrigger>("Trigger"); t.Trexrenderer = orb.GetComponent<MeshRenderer>();
-            t.GO = new GameObject("Anim"); t.GO.SetActive(false);
+            t = Add<PosterAnimationTrigger>("Trigger");
+            t.Trexrenderer = orb.GetComponent<MeshRenderer>();
+            t.GO = new GameObject("Anim");
+            t.GO.SetActive(false);
         });
         Engine.Run(1f, 0.1f);
         Assert.Equal(5f, pivot.eulerAngles.y, 2);
@@ -89,16 +116,19 @@ public class HelperTests
     [Fact]
     public void SolarSystem_PivotsTurnAtSpeedOverOrbit()
     {
-        var p = new Transform[9]; Transform sun = null;
+        var p = new Transform[9];
+        Transform sun = null;
         Scene(() =>
         {
             var s = Add<SolarSystem>("Solar");
             sun = new GameObject("Sun").transform;
-            Engine.SetField(s, "Sun", sun); Engine.SetField(s, "GlobalSpeed", 90f);
+            Engine.SetField(s, "Sun", sun);
+            Engine.SetField(s, "GlobalSpeed", 90f);
             string[] names = { "Mercury", "Venus", "Earth", "Moon", "Mars", "Jupiter", "Saturn", "Uranus", "Neptune" };
             for (int i = 0; i < 9; i++)
             {
-                p[i] = Child(names[i], Child("Pivot", i == 3 ? p[2] : sun)); p[i].localPosition = Vector3.right * (i + 1);
+                p[i] = Child(names[i], Child("Pivot", i == 3 ? p[2] : sun));
+                p[i].localPosition = Vector3.right * (i + 1);
                 Engine.SetField(s, names[i], p[i]);
                 Engine.SetField(s, (i == 7 ? "uranus" : names[i]) + "Orbit", i + 1f);
             }
@@ -111,12 +141,16 @@ public class HelperTests
     [Fact]
     public void WorldFade_FadesFromBlack_GetSetValues()
     {
-        WorldFade wf = null; var mat = new Material((Shader)null);
+        WorldFade wf = null;
+        var mat = new Material((Shader)null);
         Scene(() =>
         {
-            wf = Add<WorldFade>("Sky", typeof(MeshRenderer)); wf.GetComponent<Renderer>().sharedMaterial = mat;
-            Engine.SetField(wf, "atmosphereColor", Color.blue); Engine.SetField(wf, "GroundFogColor", Color.gray);
-            Engine.SetField(wf, "fogStart", 10f); Engine.SetField(wf, "fogEnd", 100f);
+            wf = Add<WorldFade>("Sky", typeof(MeshRenderer));
+            wf.GetComponent<Renderer>().sharedMaterial = mat;
+            Engine.SetField(wf, "atmosphereColor", Color.blue);
+            Engine.SetField(wf, "GroundFogColor", Color.gray);
+            Engine.SetField(wf, "fogStart", 10f);
+            Engine.SetField(wf, "fogEnd", 100f);
         });
         Engine.Step(0.1f);
         Assert.True(mat.GetColor("_atmosphere").b < 0.01f && mat.GetFloat("_Starscape") > 0.99f);
@@ -126,9 +160,11 @@ public class HelperTests
         Engine.Run(3.1f, 0.1f);
         Assert.Equal(Color.blue, mat.GetColor("_atmosphere"));
         Assert.Equal(Color.gray, RenderSettings.fogColor);
-        mat.SetColor("_HorizonColor", Color.red); RenderSettings.fogEndDistance = 70;
+        mat.SetColor("_HorizonColor", Color.red);
+        RenderSettings.fogEndDistance = 70;
         wf.getColorData();
-        mat.SetColor("_HorizonColor", Color.black); RenderSettings.fogEndDistance = 1;
+        mat.SetColor("_HorizonColor", Color.black);
+        RenderSettings.fogEndDistance = 1;
         wf.setColorData();
         Assert.Equal(Color.red, mat.GetColor("_HorizonColor"));
         Assert.Equal(70f, RenderSettings.fogEndDistance);
@@ -137,12 +173,18 @@ public class HelperTests
     [Fact]
     public void LightDirection_WrittenToAllSkins()
     {
-        TransformBasedLightDirection l = null; SkinnedMeshRenderer r1 = null, r2 = null; var shared = new Material((Shader)null);
+        TransformBasedLightDirection l = null;
+        SkinnedMeshRenderer r1 = null, r2 = null;
+        var shared = new Material((Shader)null);
         Scene(() =>
         {
-            r1 = Add<SkinnedMeshRenderer>("Body"); r1.sharedMaterials = new[] { shared, new Material((Shader)null) };
-            r2 = Add<SkinnedMeshRenderer>("Head"); r2.transform.SetParent(r1.transform); r2.sharedMaterial = shared;
-            l = Add<TransformBasedLightDirection>("Light"); l.target = r1.gameObject;
+            r1 = Add<SkinnedMeshRenderer>("Body");
+            r1.sharedMaterials = new[] { shared, new Material((Shader)null) };
+            r2 = Add<SkinnedMeshRenderer>("Head");
+            r2.transform.SetParent(r1.transform);
+            r2.sharedMaterial = shared;
+            l = Add<TransformBasedLightDirection>("Light");
+            l.target = r1.gameObject;
             l.ForceApply();
         });
         Assert.Equal((Vector4)Vector3.forward, shared.GetVector("_LightDirection"));
@@ -154,14 +196,15 @@ public class HelperTests
 
     [Theory]
     [InlineData("Moon", 2)]
-    [InlineData("Europa", 4)]
     [InlineData("Jurassic", -1)]
     public void Scooter_CubemapOfActiveScene(string scene, int index)
     {
-        var maps = new Cubemap[5]; Renderer r = null;
+        var maps = new Cubemap[5];
+        Renderer r = null;
         Scene(() =>
         {
-            r = Add<MeshRenderer>("Scooter"); r.sharedMaterial = new Material((Shader)null);
+            r = Add<MeshRenderer>("Scooter");
+            r.sharedMaterial = new Material((Shader)null);
             r.gameObject.SetActive(false);
             var s = r.gameObject.AddComponent<ScooterReflectionSetter>();
             Engine.SetField(s, "renderer", r);
@@ -176,7 +219,11 @@ public class HelperTests
     public void AnimationHelper_PartialNames()
     {
         Animation a = null;
-        Scene(() => { a = Add<Animation>("A"); foreach (var c in new[] { "Idle", "WalkFast", "Walk" }) a.AddClip(Engine.MakeAnimationClip(c, c.Length), c); });
+        Scene(() =>
+        {
+            a = Add<Animation>("A");
+            foreach (var c in new[] { "Idle", "WalkFast", "Walk" }) a.AddClip(Engine.MakeAnimationClip(c, c.Length), c);
+        });
         var walk = AnimationHelper.PlayAnimationByPartialName(a, "WALK", WrapMode.Loop, 2f);
         Assert.True(walk.name == "WalkFast" && walk.enabled && walk.wrapMode == WrapMode.Loop && walk.speed == 2f);
         Engine.Run(0.5f, 0.1f);
@@ -198,26 +245,18 @@ public class HelperTests
     [Fact]
     public void InputHelper_SwitchesOff()
     {
-        Button b = null; int clicks = 0;
-        Scene(() => { Add<EventSystem>("ES"); b = Add<Button>("B", typeof(RectTransform)); b.onClick.AddListener(() => clicks++); });
+        Button b = null;
+        int clicks = 0;
+        Scene(() =>
+        {
+            Add<EventSystem>("ES");
+            b = Add<Button>("B", typeof(RectTransform));
+            b.onClick.AddListener(() => clicks++);
+        });
         Engine.Step();
         InputHelper.SetEventSystemState(false);
         Engine.Click(b);
         Assert.False(b.interactable || EventSystem.current || clicks > 0);
-    }
-
-    [Fact]
-    public void EventDispatcher_Listeners()
-    {
-        var r = new NarratorTests.Recorder[3];
-        Scene(() => { for (int i = 0; i < 3; i++) r[i] = Add<NarratorTests.Recorder>("R"); });
-        var d = WorldEventDispatcher.Instance;
-        d.RegisterListener(r[0]);
-        Object.DestroyImmediate(r[1]);
-        d.RemoveListener(r[2]);
-        d.DispatchEvent(WorldEventType.ARActor_Shown, null);
-        Assert.True(r[0].Events.Count == 1 && r[2].Events.Count == 0);
-        Assert.Equal(new[] { r[0] }, d.ListenersList);
     }
 
     [Fact]

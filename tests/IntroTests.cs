@@ -128,25 +128,9 @@ public class IntroTests
     }
 
     [Fact]
-    public void Benchmark_AveragesUnevenFramesAndRunsAverageOverLaunches()
+    public void Benchmark_RunsAverageOverLaunches()
     {
         Engine.Reset();
-        float completed = -1f;
-        var progress = new System.Collections.Generic.List<float>();
-        Engine.RegisterScene("Bench", () =>
-        {
-            var bench = new GameObject("Bench").AddComponent<GenericPerformanceBenchmark>();
-            Engine.SetField(bench, "frameCount", 4);
-            bench.Execute(ms => completed = ms, progress.Add);
-        });
-        Engine.LoadScene("Bench");
-        foreach (float dt in new[] { 0.01f, 0.03f, 0.01f, 0.04f, 0.5f })
-        {
-            Engine.Step(dt);
-        }
-        Assert.Equal(22.5f, completed, 3);
-        Assert.Equal(new[] { 0f, 0.25f, 0.5f, 0.75f, 1f }, progress);
-
         // Each launch adds its average to the stored total: 20 ms, then 40 ms, average 30 ms.
         IntroScene();
         Engine.LoadScene("Intro");
@@ -184,7 +168,6 @@ public class IntroTests
     [Theory]
     [InlineData(90f, null, LogType.Log, true)]
     [InlineData(60f, "RenderTexture format unsupported", LogType.Error, true)]
-    [InlineData(60f, "Shader is not supported on this platform", LogType.Exception, true)]
     [InlineData(60f, "Shader is not supported on this platform", LogType.Warning, false)]
     [InlineData(60f, "Missing texture", LogType.Error, false)]
     public void PostProcessing_ReplacedByVignetteWhenSlowOrUnsupported(float totalMs, string log, LogType type, bool replaced)

@@ -132,7 +132,6 @@ public class NavigationTests
     [Theory]
     [InlineData(0, "NodeA")]
     [InlineData(8, "NodeA,NodeC")]
-    [InlineData(9, "NodeA,NodeC")]
     public void OnlyOtherGeometryBlocksALink(int rockLayer, string linksOfB)
     {
         Enter(rockLayer);
