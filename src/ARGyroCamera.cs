@@ -57,13 +57,22 @@ public class ARGyroCamera : MonoBehaviour
 
     public void ResetYaw()
     {
-        Quaternion shockReducedRotation = GyroscopeHelper.GetShockReducedGyroRotation(Time.deltaTime, false);
-
-        resetYawOffset = shockReducedRotation.eulerAngles.y;
+        // The yaw of the eased rotation, as OverridePlacement subtracts it, so the current heading
+        // becomes zero.
+        resetYawOffset = easedGyro.eulerAngles.y;
 
         if (arSwipeCamera != null)
         {
             arSwipeCamera.ResetYaw();
+        }
+    }
+
+    void OnDestroy()
+    {
+        // Only a camera that got past Awake's checks subscribed.
+        if (myTransform != null && moverTransform != null)
+        {
+            moverTransform.GetComponent<VuforiaBehaviour>().UpdateEvent -= UpdateIfRequired;
         }
     }
 

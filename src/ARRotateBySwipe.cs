@@ -54,7 +54,7 @@ public class ARRotateBySwipe : MonoBehaviour
             mouseCurrentPos = GetMousePosition();
             mousIsDraging = true;
         }
-        else if (!downWasOverUI && CheckTapUp())
+        else if (CheckTapUp() && !downWasOverUI)
         {        
             // Fling speed is the last frame's drag step over that frame's time; a step of 2 in
             // 0.02 s gives 100 per second.
@@ -62,7 +62,7 @@ public class ARRotateBySwipe : MonoBehaviour
             velocityDelta = 0;
             mousIsDraging = false;
         }
-        else if (!downWasOverUI && CheckTapHold()) 
+        else if (CheckTapHold() && !downWasOverUI)
         {
             float outPos = GetMousePosition();
             // Dragging right gives a negative delta. At speed 0.1, a 50-pixel move gives -5.
@@ -73,6 +73,11 @@ public class ARRotateBySwipe : MonoBehaviour
                 velocityDelta = delta;
                 outputRotation += delta;
                 mouseCurrentPos = outPos;
+            }
+            else if (UseMouseInput() || Input.touches[0].phase == TouchPhase.Stationary)
+            {
+                // A finger held still leaves nothing to fling; the frame it lifts keeps the last step.
+                velocityDelta = 0;
             }
         }
 
@@ -93,8 +98,8 @@ public class ARRotateBySwipe : MonoBehaviour
         }
         else
         {
-            // Touch states go idle, then down, hold, up, and back to idle. Only one touch starts a
-            // drag.
+            // Touch states go idle, then down, hold, up, and back to idle; a finger lifted right
+            // after down goes straight to up. Only one touch starts a drag.
             if (mobileTapState == TouchState.idle && Input.touchCount >= 1)
             {
                 mobileTapState = TouchState.down;
@@ -127,7 +132,7 @@ public class ARRotateBySwipe : MonoBehaviour
             return Input.GetMouseButtonUp(0);
         }
 
-        if (mobileTapState == TouchState.hold && Input.touchCount == 0)
+        if ((mobileTapState == TouchState.down || mobileTapState == TouchState.hold) && Input.touchCount == 0)
         {
             mobileTapState = TouchState.up;
             return true;

@@ -45,13 +45,17 @@ public class CollectibleTrackerOceans : MonoBehaviour, ITrackableEventHandler
 
     public void OnTrackableStateChanged(Vuforia.TrackableBehaviour.Status previousStatus, Vuforia.TrackableBehaviour.Status newStatus)
     {
+        bool wasFound = TestCurrentState();
         currentStatus = newStatus;
 
         if (TestCurrentState())
         {
             // Started by name so that the StopCoroutine call by the same name can cancel a pending
-            // reveal.
-            StartCoroutine("HandleTrackingFoundDelayed");
+            // reveal. A change from one found status to another keeps the reveal already started.
+            if (!wasFound)
+            {
+                StartCoroutine("HandleTrackingFoundDelayed");
+            }
         }
         else
         {

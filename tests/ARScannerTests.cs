@@ -207,6 +207,19 @@ public class ARScannerTests
     }
 
     [Fact]
+    public void NewCardDetectedThenTracked_OnlyUnlocksIt()
+    {
+        Engine.Reset();
+        BuildScanner("Card1");
+        Engine.SetTrackableStatus(targets[0], TrackableBehaviour.Status.DETECTED);
+        Run(0.5f);
+        See(0, true);
+        Run(2f);
+        Assert.True(items[0].IsUnlocked);
+        Assert.False(Creature(0).activeSelf);
+    }
+
+    [Fact]
     public void RegisterCard_AnswersNullUnlockedAndNewCards()
     {
         Engine.Reset();
@@ -278,6 +291,18 @@ public class ARScannerTests
     }
 
     [Fact]
+    public void GyroCamera_ResetYaw_ZeroesTheHeadingWhenGyroYawDiffers()
+    {
+        Engine.Reset();
+        Engine.SetSensors(true, true);
+        var t = BuildCamera().transform;
+        Pose(t, 60, 20, 10, 20);
+        t.GetComponent<ARGyroCamera>().ResetYaw();
+        Pose(t, 60, 20, 10, 20);
+        Assert.True(Off(t, 20, 0) < 0.1f);
+    }
+
+    [Fact]
     public void GyroCamera_WithoutItsMover_LogsOneErrorAndTurnsOff()
     {
         Engine.Reset();
@@ -309,6 +334,56 @@ public class ARScannerTests
         yaw = t.rotation.eulerAngles.y;
         Pose(t, 0, 20, 0, 5);
         Assert.Equal(yaw, t.rotation.eulerAngles.y);
+    }
+
+    [Fact]
+    public void SwipeCamera_TouchOverUI_LaterSwipeStillRotates()
+    {
+        Engine.Reset();
+        Engine.SetSensors(true, true);
+        var t = BuildCamera().transform;
+        Add<Image>("Button", null, typeof(Image)).transform.position = new Vector3(100, 100, 0);
+        Pose(t, 0, 20, 0, 12);
+        Engine.TouchDown(0, new Vector2(100, 100));
+        Engine.TouchUp(0, new Vector2(100, 100));
+        Pose(t, 0, 20, 0, 3);
+        Engine.TouchDown(0, new Vector2(500, 500));
+        Engine.TouchMove(0, new Vector2(600, 500));
+        Pose(t, 0, 20, 0, 2);
+        Assert.True(Off(t, 20, 10) < 0.1f);
+    }
+
+    [Fact]
+    public void SwipeCamera_TapLiftedAtOnce_NextTouchStartsAfresh()
+    {
+        Engine.Reset();
+        Engine.SetSensors(true, true);
+        var t = BuildCamera().transform;
+        Pose(t, 0, 20, 0, 12);
+        Engine.TouchDown(0, new Vector2(500, 500));
+        Pose(t, 0, 20, 0);
+        // The swipe is read only when the tracked pose moves, so the frame of the lift goes unseen.
+        Engine.TouchUp(0, new Vector2(500, 500));
+        Engine.Step(0.05f);
+        Pose(t, 0, 20, 0);
+        Engine.TouchDown(0, new Vector2(900, 500));
+        Pose(t, 0, 20, 0);
+        Assert.True(Off(t, 20, 0) < 0.1f);
+    }
+
+    [Fact]
+    public void SwipeCamera_DragHeldStillThenReleased_DoesNotFling()
+    {
+        Engine.Reset();
+        Engine.SetSensors(true, true);
+        var t = BuildCamera().transform;
+        Pose(t, 0, 20, 0, 12);
+        Engine.TouchDown(0, new Vector2(500, 500));
+        Engine.TouchMove(0, new Vector2(600, 500));
+        Pose(t, 0, 20, 0, 4);
+        Engine.TouchUp(0, new Vector2(600, 500));
+        Pose(t, 0, 20, 0, 10);
+        Assert.True(Off(t, 20, 10) < 0.1f);
     }
 
     [Theory]

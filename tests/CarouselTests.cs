@@ -173,6 +173,10 @@ public class CarouselTests
         BuildCarousel();
         Engine.Run(3, 0.05f);
 
+        // A card with no view in the carousel (x is not an AR card) leaves the focus where it was.
+        snap.SelectCard(cards[2]);
+        Engine.Run(1, 0.05f);
+        AssertCentredAndSelected("c");
         // As MenuView's Dinos/Oceans payload: an item object matched by its image resource name.
         var payload = ScriptableObject.CreateInstance<CollectibleItem>();
         Engine.SetField(payload, "image", new Texture2D(1, 1) { name = "img_d" });

@@ -148,11 +148,14 @@ public class ARCardScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandle
 
     private void SetSnapTarget(CollectibleItem item)
     {
-        // Matched by image resource name; with no match the target becomes null.
+        // Matched by image resource name; with no match the current target is kept.
         CollectibleItemView2D potentialTarget = collectibleItems.
             Find(card => card.Item.GetImageResourceName == item.GetImageResourceName);
 
-        SetSnapTarget(potentialTarget);
+        if (potentialTarget != null)
+        {
+            SetSnapTarget(potentialTarget);
+        }
     }
 
     private void SetSnapTarget(CollectibleItemView2D potentialTarget) 
