@@ -192,8 +192,7 @@ public class AudioBehavior : MonoBehaviour {
             {
                 // Heartbeat uses half the body falloff distance and a fixed 0.8 volume instead of
                 // BreathingVolume.
-                InitAudio(BodyCentre, BeatFalloffNear, BeatFalloffFar * 0.5f, BeatGain, 0.8f);
-                AudioSource AS = BodyCentre.GetComponent<AudioSource>();
+                AudioSource AS = InitAudio(BodyCentre, BeatFalloffNear, BeatFalloffFar * 0.5f, BeatGain, 0.8f);
                 AS.clip = Heartbeat;
                 AS.loop = true;
                 AS.Play();// And play it in it's new home!
@@ -228,9 +227,9 @@ public class AudioBehavior : MonoBehaviour {
     /// 
     /// Initialise the audio settings
     /// 
-    void InitAudio(GameObject source, float near, float far, float gain, float volume)
+    AudioSource InitAudio(GameObject source, float near, float far, float gain, float volume)
     {
-        if (source == null) return;
+        if (source == null) return null;
         // Adds a new component each call, so calling twice on one object leaves two sources and
         // GetComponent returns only the first.
         AudioSource currentAudioSource = source.AddComponent<AudioSource>();
@@ -245,6 +244,7 @@ public class AudioBehavior : MonoBehaviour {
 
 
         currentAudioSource.volume = volume;
+        return currentAudioSource;
     }
 
 

@@ -15,7 +15,9 @@ public static class InputHelper
 
         foreach (EventSystem eventSystem in eventSystems)
         {
-            eventSystem.gameObject.SetActive(state);
+            // The component, not its object, is switched, so the lookup above still finds it to turn
+            // it back on.
+            eventSystem.enabled = state;
         }
 
         Button[] buttons = UnityEngine.Object.FindObjectsOfType<Button>();

@@ -574,7 +574,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
             AnimationHelper.PlayFirstAvailableAnimation(introAnimation, WrapMode.Default);
             introPlayedFirstTime = true;
         }
-        else
+        else if (narrator)
         {
             narrator.enabled = false;
         }

@@ -121,7 +121,7 @@ public class CreatureTests
     ParticleSystem dust;
     FXParticle fx;
 
-    void Creature(bool flags)
+    void Creature(bool flags, bool withMouth = true)
     {
         Scene(() =>
         {
@@ -140,7 +140,7 @@ public class CreatureTests
             Engine.SetField(ab, "footsteps", new List<AudioClip> { Clip("step", 0.3f) });
             foreach (var f in new[] { "Roars", "Specials", "randoms" }) Engine.SetField(ab, f, new List<AudioClip> { Clip(f, 2) });
             foreach (var f in new[] { "Heartbeat", "Stomp", "BreathingLoop" }) Engine.SetField(ab, f, Clip(f, 1));
-            Engine.SetField(ab, "Mouth", mouth.gameObject);
+            if (withMouth) Engine.SetField(ab, "Mouth", mouth.gameObject);
             fx = ab.gameObject.AddComponent<FXParticle>();
             fx.FXparticlesystem = Add<ParticleSystem>("FX");
         });
@@ -170,6 +170,15 @@ public class CreatureTests
         var stomp = Src(ab.transform.Find("StompRef"));
         Assert.True(stomp.isPlaying && !stomp.loop);
         Assert.Equal(feet[0].GetChild(0).position, dust.transform.position);
+    }
+
+    [Fact]
+    public void Sounds_WithoutMouth_RoarKeepsTheHeartbeat()
+    {
+        Creature(true, false);
+        Engine.AnimationEvent(ab.gameObject, "SoundRoar");
+        var s = ab.GetComponents<AudioSource>();
+        Assert.True(s[0].clip.name == "Roars" && !s[0].loop && s[1].clip.name == "Heartbeat" && s[1].loop && s[1].isPlaying);
     }
 
     [Fact]

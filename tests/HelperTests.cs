@@ -243,7 +243,7 @@ public class HelperTests
     }
 
     [Fact]
-    public void InputHelper_SwitchesOff()
+    public void InputHelper_SwitchesOffAndOn()
     {
         Button b = null;
         int clicks = 0;
@@ -257,6 +257,9 @@ public class HelperTests
         InputHelper.SetEventSystemState(false);
         Engine.Click(b);
         Assert.False(b.interactable || EventSystem.current || clicks > 0);
+        InputHelper.SetEventSystemState(true);
+        Engine.Click(b);
+        Assert.True(b.interactable && EventSystem.current && clicks == 1);
     }
 
     [Fact]

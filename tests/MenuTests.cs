@@ -12,6 +12,7 @@ public class MenuTests
 {
     public class Rec : MonoBehaviour, ITransitionEventListener { public static BaseTransitionPayload P; public void NotifySceneChangeEvent(SceneChangeEventType t, BaseTransitionPayload p) { P = p; } }
 
+    bool noNarrator;
     MenuView menu; Narrator narrator; Animation introAnim; ScrollRect catScroll; Transform arContent;
     GameObject intro, home, collection, timeline, continueText, navigation, collectors, postRoot;
     CanvasGroup terms, canvas2D, btnGroup, homeGroup; Image pageContainer, smallBadge, prevArrow, nextArrow; Image[] badges;
@@ -78,6 +79,7 @@ public class MenuTests
             new GameObject("Transitions").AddComponent<SceneTransitionManager>();
             narrator = new GameObject("Narrator", typeof(Animator), typeof(AudioSource)).AddComponent<Narrator>();
             F(narrator, "onScreenAnchor", new GameObject("On"), "offScreenAnchor", new GameObject("Off"));
+            if (noNarrator) UnityEngine.Object.DestroyImmediate(narrator.gameObject);
             var vfx = new GameObject("Background").AddComponent<BackgroundVFX>();
             cylinder = new GameObject("Cylinder").AddComponent<MeshRenderer>();
             var ice = new GameObject("Icebergs");
@@ -195,6 +197,17 @@ public class MenuTests
         Run(0.6f);
         Assert.True(!intro.activeSelf && home.activeSelf && homeGroup.alpha == 1f);
         Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void SecondVisit_WithoutNarrator_ShowsTheContinuePrompt()
+    {
+        Engine.Reset();
+        Launch();
+        noNarrator = true;
+        Engine.LoadScene("Menu2D");
+        Run(1.1f);
+        Assert.True(continueText.activeSelf);
     }
 
     [Fact]

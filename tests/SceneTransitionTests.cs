@@ -175,23 +175,43 @@ public class SceneTransitionTests
         Assert.Equal("Menu2D", SceneManager.GetActiveScene().name);
     }
 
+    static BaseSceneTransition VideoCover(float length)
+    {
+        return Engine.MakePrefab("Video", go =>
+        {
+            var t = go.AddComponent<ARScannerSceneTransition>();
+            var movie = new GameObject("movie", typeof(AudioSource), typeof(RawImage), typeof(MediaPlayerCtrl));
+            movie.transform.SetParent(go.transform);
+            Engine.SetField(movie.GetComponent<MediaPlayerCtrl>(), "m_fLength", length);
+            Engine.SetField(t, "group", Group(go));
+            Engine.SetField(t, "loadContainer", Group(go));
+            Engine.SetField(t, "movieController", movie.GetComponent<MediaPlayerCtrl>());
+        }).GetComponent<BaseSceneTransition>();
+    }
+
+    [Fact]
+    public void VideoTransition_VideoFailsToLoad_StillLoadsTheTarget()
+    {
+        Engine.Reset();
+        Scene("Menu2D", new[] { Link(Menu2D, ARScanner, VideoCover(0f)) });
+        Scene("TransitionScene", null);
+        Scene("ARScanner", null);
+        Start("Menu2D");
+
+        Switch(ARScanner);
+        Assert.True(Engine.RunUntil(() => !SceneTransitionManager.IsBusy, 10, 0.05f));
+        Assert.Equal("ARScanner", SceneManager.GetActiveScene().name);
+        Assert.False(CoverShown());
+        Assert.Empty(Engine.Errors);
+    }
+
     [Theory]
     [InlineData(false, 2.0f, 2.8f)]
     [InlineData(true, 0.3f, 0.8f)]
     public void VideoTransition_PlaysUntilEndOrTap_ThenLoadsTheTarget(bool tap, float minPlay, float maxPlay)
     {
         Engine.Reset();
-        var cover = Engine.MakePrefab("Video", go =>
-        {
-            var t = go.AddComponent<ARScannerSceneTransition>();
-            var movie = new GameObject("movie", typeof(AudioSource), typeof(RawImage), typeof(MediaPlayerCtrl));
-            movie.transform.SetParent(go.transform);
-            Engine.SetField(movie.GetComponent<MediaPlayerCtrl>(), "m_fLength", 3f);
-            Engine.SetField(t, "group", Group(go));
-            Engine.SetField(t, "loadContainer", Group(go));
-            Engine.SetField(t, "movieController", movie.GetComponent<MediaPlayerCtrl>());
-        }).GetComponent<BaseSceneTransition>();
-        Scene("Menu2D", new[] { Link(Menu2D, ARScanner, cover) }, "old");
+        Scene("Menu2D", new[] { Link(Menu2D, ARScanner, VideoCover(3f)) }, "old");
         Scene("TransitionScene", null, "mid");
         Scene("ARScanner", null, "new");
         Start("Menu2D");

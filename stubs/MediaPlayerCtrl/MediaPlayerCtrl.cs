@@ -1,5 +1,6 @@
 // Stand-in for the EasyMovieTexture video player component (MediaPlayerCtrl): no decoding; once enabled it
 // plays from the next frame for its length (the stand-in for the video file), then ends and calls OnEnd once.
+// A length of 0 or less stands for a file that fails to load: the player enters ERROR instead of playing.
 using System;
 using UnityEngine;
 
@@ -10,7 +11,8 @@ public class MediaPlayerCtrl : MonoBehaviour
         NOT_READY,
         READY,
         END,
-        PLAYING
+        PLAYING,
+        ERROR
     }
 
     public delegate void VideoEnd();
@@ -52,7 +54,7 @@ public class MediaPlayerCtrl : MonoBehaviour
         {
             if (Time.frameCount > enabledFrame)
             {
-                state = MEDIAPLAYER_STATE.PLAYING;
+                state = m_fLength > 0f ? MEDIAPLAYER_STATE.PLAYING : MEDIAPLAYER_STATE.ERROR;
             }
             return;
         }

@@ -77,8 +77,14 @@ namespace CYTELIX.SceneTransitions {
 			movieController.gameObject.SetActive( true );
 
 			isPlayingOrBusy = true;
-			// Blocks until the player reports PLAYING; there is no time limit.
+			// Blocks until the player reports PLAYING; there is no time limit. A video that fails to
+			// load (ERROR) counts as ended.
 			while ( movieController.GetCurrentState() != MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING ) {
+				if ( movieController.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.ERROR ) {
+					isPlayingOrBusy = false;
+					break;
+				}
+
 				yield return null;
 			}
 
