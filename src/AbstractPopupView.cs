@@ -17,6 +17,8 @@ public abstract class AbstractPopupView : MonoBehaviour
     {
         gameObject.SetActive(true);
 
+        // Kills a pending hide, whose completion would deactivate the popup again.
+        content.transform.DOKill();
         content.transform.localScale = Vector3.zero;
         content.transform.DOScale(1f, 0.25f).SetEase(Ease.OutExpo);
     }

@@ -25,6 +25,7 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
     private float talkDuration;
 
     private Coroutine moveOutRoutine;
+    private Coroutine moveInRoutine;
 
     bool bCanTalk = true;
 	
@@ -58,7 +59,8 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
         if (type == SceneChangeEventType.BeforeFadeOut)
         {            
             StopNarrator();
-            // Delayed talk coroutines started before the fade check this flag and abort.
+            // StopNarrator cancels a pending talk; one started from now until the next scene loads
+            // checks this flag and aborts.
             bCanTalk = false;
         }
         else if (type == SceneChangeEventType.AfterSceneLoad)
@@ -93,7 +95,7 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
             moveOutRoutine = null;
         }
 
-        StartCoroutine(MoveInScreenAndStartTalkAfterSeconds(inDelay, audioClip));
+        moveInRoutine = StartCoroutine(MoveInScreenAndStartTalkAfterSeconds(inDelay, audioClip));
 
         // Set before the delay so LerpPosition begins flying in immediately.
         narratorOnScreen = true;
@@ -113,6 +115,13 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
             audioSource.Stop();
         }
         
+        // Cancels a talk still waiting out its start delay.
+        if (moveInRoutine != null)
+        {
+            StopCoroutine(moveInRoutine);
+            moveInRoutine = null;
+        }
+
         bIsTalking = false;
         talkDuration = 0f;
 
@@ -194,7 +203,7 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
 
         yield return new WaitForSeconds(delay);
         
-        // A transition started during the delay leaves the narrator shown but silent.
+        // Started while a transition runs, the narrator is left shown but silent.
         if (!bCanTalk)
         {
             yield break;

@@ -118,7 +118,7 @@ public class SmoothQuaternion : SmoothValue.Internal.SmoothValueBase<Quaternion,
 
         // create and return the new rotation quaternion from the new forward and up directions
         Quaternion rotation = Quaternion.LookRotation(newForward, newUp);
-        currentAcceleration = rotation * Quaternion.Inverse(Quaternion.LookRotation(cForward, cUp)).eulerAngles / deltaTime;
+        currentAcceleration = (rotation * Quaternion.Inverse(Quaternion.LookRotation(cForward, cUp))).eulerAngles / deltaTime;
 
         if (RemapVelocity180)
         {
