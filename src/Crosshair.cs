@@ -87,7 +87,8 @@ public class Crosshair : MonoBehaviour
                 tweener.Kill();
             }
 
-            
+            // A shrink from an unfocus under 0.1 s ago would outlast this grow and leave it hidden.
+            focusedCrosshair.transform.DOKill();
             tweener = focusedCrosshair.transform.DOScale(Vector3.one, 0.06f);
             // tweener ends up holding the defaultCrosshair tween; the focusedCrosshair tween is
             // not tracked.

@@ -229,7 +229,7 @@ public class GameSceneUI : MonoBehaviour, ITransitionEventListener
 				CustomSceneName = transitionPayload.CustomSceneName,
 
 				Category = transitionPayload.Category,
-				Item = navMotionController.CurrentItem,
+				Item = navMotionController != null ? navMotionController.CurrentItem : null,
 				CollectionLayout = transitionPayload.CollectionLayout
 			});
 		}

@@ -61,12 +61,9 @@ public class GazeListener : MonoBehaviour {
 
 	public void TakeFocus() {
 
-		// While the timer drains after a completed GazeAndHold, refocusing is ignored until the
-		// timer reaches zero.
-		if ( GazeAndHold && decrementFocusTimer ){
-			// In GazeAndHold-Mode don't refocus, until focus is fully spend.
-			return;
-		}
+		// While the timer drains in GazeAndHold mode, a refocus takes focus but lets the timer
+		// drain to zero before it fills again.
+		bool keepDraining = GazeAndHold && decrementFocusTimer;
 
 		if ( !IsFocusing && TakeFocusSignal != null ) {
 			TakeFocusSignal.Invoke();
@@ -74,9 +71,11 @@ public class GazeListener : MonoBehaviour {
 
 		IsFocusing = true;
 
-        decrementFocusTimer = false;
-        // A new coroutine starts on every TakeFocus. GazeOutRecursiveSignal fires only once this
-        // listener and all its active children have stopped focusing, and no sooner than 0.3 s.
+        decrementFocusTimer = keepDraining;
+        // A new coroutine starts on every TakeFocus and replaces the previous one, so
+        // GazeOutRecursiveSignal fires once, only when this listener and all its active children
+        // have stopped focusing, and no sooner than 0.3 s.
+        StopAllCoroutines();
         StartCoroutine( WaitForChildrenUnfocus() );
 	}
 

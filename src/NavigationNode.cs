@@ -56,8 +56,8 @@ public class NavigationNode : MonoBehaviour, IWorldEventListener
 		ScaleMarker();
 		colliderIdentityRadius = myCollider.radius;
 		// Converts 0.25 cm to pixels and squares it, to compare against squared drag length; at
-		// 254 dpi that is 25 px, stored as 625.
-		dragDistPixelsSQR = dragDistanceCM / 2.54f * Screen.dpi;
+		// 254 dpi that is 25 px, stored as 625. An unknown dpi (reported as 0) counts as 160.
+		dragDistPixelsSQR = dragDistanceCM / 2.54f * (Screen.dpi > 0 ? Screen.dpi : 160f);
 		dragDistPixelsSQR *= dragDistPixelsSQR;
 	}
 

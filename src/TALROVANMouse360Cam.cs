@@ -139,6 +139,10 @@ public class TALROVANMouse360Cam : MonoBehaviour, IWorldEventListener
             euler.y + Mathf.DeltaAngle(euler.y, targetYaw),
             0f);
 
+        if (yawTween != null)
+        {
+            yawTween.Kill();
+        }
         yawTween = DOTween.To(() => { return worldSpaceRotation.eulerAngles; },
                               value => worldSpaceRotation = Quaternion.Euler(value),
                               targetEuler,

@@ -208,7 +208,7 @@ public class TALROVANStereoRender : MonoBehaviour {
         // See if we're on a device with too small a screen, or we rolled our
         // own eye separation offset and won't fit on one screen.
         bool offScreen = (leftEyeScreenRect.xMin < 0.0f ||
-                          distToFloor < leftEyeScreenRect.yMin ||
+                          leftEyeScreenRect.yMin < 0.0f ||
                           leftEyeScreenRect.yMax > 1.0f);
 
         // Either case switches both eyes to render into one offscreen texture, which is later
@@ -299,7 +299,7 @@ public class TALROVANStereoRender : MonoBehaviour {
         Vector3 pos = cam.transform.localPosition;
         // The eyes are offset by opposite signs and scaled by eyeDistanceMultiplier. With 0.032
         // and 1.0, the cameras sit 0.064 apart.
-        cam.transform.localPosition = new Vector3((left ? CardboardLocalCamDist * eyeDistanceMultiplier : CardboardLocalCamDist * -eyeDistanceMultiplier), pos.y, pos.z);
+        cam.transform.localPosition = new Vector3((left ? CardboardLocalCamDist * -eyeDistanceMultiplier : CardboardLocalCamDist * eyeDistanceMultiplier), pos.y, pos.z);
         // The yaw toe-in is mirrored between the two eyes.
         cam.transform.localEulerAngles = new Vector3(0, left ? CardboardLocalCamRotY : -CardboardLocalCamRotY);
     }

@@ -56,6 +56,8 @@ public class UISceneNavigator : BaseSceneNavigator
             for (int i = 0; i < navigationItems.Count; i++)
             {
                 var iNavigationItem = (UISceneNavigationItem)navigationItems[i];
+                // Completing a close still running restores the resting layout before it is read.
+                iNavigationItem.transform.DOKill(true);
                 iNavigationItem.gameObject.SetActive(true);
                 var pos = iNavigationItem.transform.localPosition;
                 var scale = iNavigationItem.transform.localScale;
@@ -72,6 +74,8 @@ public class UISceneNavigator : BaseSceneNavigator
             for (int i = 0; i < navigationItems.Count; i++)
             {
                 var iNavigationItem = (UISceneNavigationItem)navigationItems[i];
+                // Completing an open still running puts the item at rest before it is read.
+                iNavigationItem.transform.DOKill(true);
                 var temPos = iNavigationItem.transform.localPosition;
                 var tempScale = iNavigationItem.transform.localScale;
                 // Closing staggers in reverse: with 3 items, item 0 waits 0.45 s and item 2 waits

@@ -8,9 +8,9 @@ public class VRButtonsMovementController : MonoBehaviour
 
     private void Awake()
     {
-        // Throws if no anchor exists, because .gameObject is read from a null result, so the
-        // guards below do not cover a missing anchor.
-        FollowTarget = FindObjectOfType<VRButtonsMovementAnchor>().gameObject;
+        // Without an anchor FollowTarget stays null, and the guards below skip following.
+        VRButtonsMovementAnchor anchor = FindObjectOfType<VRButtonsMovementAnchor>();
+        FollowTarget = anchor != null ? anchor.gameObject : null;
     }
 
     void Start()

@@ -301,6 +301,7 @@ public class GameSceneTests
         Assert.Equal("TALROVANEye_Post", post.name);
         Assert.Equal(200f, left.fieldOfView + right.fieldOfView);
         Near(new Vector3(0.032f, -0.032f, 0), new Vector3(Mathf.Abs(left.transform.localPosition.x), -Mathf.Abs(right.transform.localPosition.x), left.transform.localPosition.x + right.transform.localPosition.x), 0.0001f);
+        Assert.True(left.transform.localPosition.x < 0);
         Assert.True(post.depth > left.depth && left.depth > stereo.GetComponent<Camera>().depth);
         Assert.Equal(overflow, left.targetTexture != null);
         Assert.Same(left.targetTexture, right.targetTexture);
@@ -338,6 +339,18 @@ public class GameSceneTests
         Tap(50, 1050);
         Engine.Run(0.5f, D);
         Assert.Equal(1, closed);
+        AssertSwitched(SceneType.GameScene2D, "Reef");
+    }
+
+    [Fact]
+    public void OverlayClose_WithoutANavigationController_StillGoesBackTo360()
+    {
+        Engine.Reset();
+        Boot(SceneType.GameSceneVR);
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<NavigationMotionController>());
+        Tap(50, 1050);
+        Engine.Run(0.5f, D);
+        item = null;
         AssertSwitched(SceneType.GameScene2D, "Reef");
     }
 

@@ -44,13 +44,13 @@ public class GazeTests
     {
         GazeListener a = null;
         Crosshair x = null;
-        Image def = null, ld = null;
+        Image def = null, ld = null, f = null;
         Scene(() =>
         {
             x = new GameObject("X").AddComponent<Crosshair>();
             x.transform.SetParent(eye.transform);
             Engine.SetField(x, "defaultCrosshair", def = Img("D", x.transform));
-            Engine.SetField(x, "focusedCrosshair", Img("F", x.transform).gameObject);
+            Engine.SetField(x, "focusedCrosshair", (f = Img("F", x.transform)).gameObject);
             Engine.SetField(x, "loaderImage", ld = Img("L", x.transform));
             L("N", new Vector3(0, 0, 3)).Interactable = false;
             a = L("A", new Vector3(0, 0, 5));
@@ -66,6 +66,12 @@ public class GazeTests
         Assert.Equal(0.4313f, x.transform.localScale.x, 4);
         Look(0, 1);
         Assert.Equal("A.in A.done", Log());
+        eye.transform.rotation = Quaternion.Euler(0, 180, 0);
+        Engine.Step(0.02f);
+        eye.transform.rotation = Quaternion.identity;
+        Engine.Run(0.2f, 0.02f);
+        Assert.Equal(Vector3.one, f.transform.localScale);
+        Assert.Equal("A.out A.in A.done", Log());
         Look(90, 0.3f);
         Assert.Equal(0.4f, a.FocusPercentage, 2);
         Look(135, 0.5f);
@@ -115,6 +121,10 @@ public class GazeTests
         GazeCaster.SetLockState(false);
         Look(0, 0.1f);
         Assert.Equal(h, eye.CurrentListener);
+        Look(0, 0.5f);
+        Look(180, 0.1f);
+        Look(0, 1.5f);
+        Assert.EndsWith("H.rec H.in H.done", Log());
         anim.Hide();
         Engine.Run(0.6f, 0.05f);
         Assert.Equal(0f, mat.GetFloat("_Alpha"));

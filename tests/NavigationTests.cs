@@ -271,6 +271,20 @@ public class NavigationTests
     }
 
     [Fact]
+    public void UIMenuClosedWhileOpeningReopensInPlace()
+    {
+        var list = Menu(false);
+        var button = Object.FindObjectOfType<Button>();
+        Engine.Click(button);
+        R(0.2f);
+        Engine.Click(button);
+        R(1f);
+        Engine.Click(button);
+        R(0.7f);
+        Assert.Equal(new Vector3(0, 200, 0), list[2].transform.localPosition);
+    }
+
+    [Fact]
     public void VRMenuOpensOnGazeStaysWhileGazedAndSwitchesScene()
     {
         var list = Menu(true);

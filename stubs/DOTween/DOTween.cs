@@ -60,13 +60,17 @@ namespace DG.Tweening.Core
             tweens.Remove(tween);
         }
 
-        internal static int KillTarget(object target)
+        internal static int KillTarget(object target, bool complete = false)
         {
             int killed = 0;
             foreach (Tween tween in tweens.ToArray())
             {
                 if (tween.active && ReferenceEquals(tween.target, target))
                 {
+                    if (complete)
+                    {
+                        tween.DoComplete();
+                    }
                     tween.DoKill();
                     killed++;
                 }

@@ -1,5 +1,5 @@
 // Stand-in for DOTween's shortcuts on engine types (DG.Tweening): Transform, Material and AudioSource tweens,
-// and DOKill, which kills the tweens whose target is that object.
+// and DOKill, which kills the tweens whose target is that object (completing them first when asked).
 using System;
 using DG.Tweening.Core;
 using UnityEngine;
@@ -72,10 +72,10 @@ namespace DG.Tweening
                 endValue, duration, Interpolate.Float);
         }
 
-        /// <summary>Kills this component's tweens without callbacks; returns how many.</summary>
-        public static int DOKill(this Component target)
+        /// <summary>Kills this component's tweens, completing them first when asked; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false)
         {
-            return TweenManager.KillTarget(target);
+            return TweenManager.KillTarget(target, complete);
         }
 
         /// <summary>Kills this material's tweens without callbacks; returns how many.</summary>
