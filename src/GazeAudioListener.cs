@@ -47,22 +47,26 @@ public class GazeAudioListener : MonoBehaviour
 
     void OnTakeFocus()
     {
+        StopAllCoroutines();
         StartCoroutine(PlayAudioClip(onTakeFocusClip));
     }
 
     void OnGazeOut()
     {
+        StopAllCoroutines();
         StartCoroutine(PlayAudioClip(onGazeOutClip));
     }
 
     void OnGazeOutRecursive()
     {
+        StopAllCoroutines();
         StartCoroutine(PlayAudioClip(onGazeOutRecursiveClip));
     }
 
     IEnumerator PlayAudioClip(AudioClip onTakeFocusClip)
     {
-        // Kills any running fade so it cannot lower the volume of the new clip.
+        // The callers stop an earlier call still fading, so only the newest clip plays. Kills any
+        // running fade so it cannot lower the volume of the new clip.
         if (audioTween != null)
         {
             audioTween.Kill();

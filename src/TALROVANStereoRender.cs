@@ -233,9 +233,14 @@ public class TALROVANStereoRender : MonoBehaviour {
             // side in the post render.
             ApplySmallDeviceRT();
 
-            // Returns true only when the overflow texture is in use. Otherwise any texture built
-            // earlier is kept as it is.
+            // Returns true only when the overflow texture is in use. Otherwise a texture built
+            // earlier is released, so the eyes render directly again.
             return true;
+        }
+        if (screenOverflowRT != null)
+        {
+            Destroy(screenOverflowRT);
+            screenOverflowRT = null;
         }
         return false;
     }
