@@ -432,7 +432,16 @@ public class GameSceneTests
         Engine.Step(D);
         Assert.Equal(1, backs);
         Assert.False(back);
-        ErrorManager.Instance.PromptError(type, canvas, () => backs++);
+        ErrorManager.Instance.PromptError(type, canvas, () => backs++, () => backs += 10);
+        Engine.Step(D);
+        Transform next = ui360.GetComponentInChildren<AbstractPopupView>().transform.Find("Content/Continue");
+        if (next != null)
+        {
+            Engine.Click(next.GetComponent<Button>());
+            Engine.Click(next.GetComponent<Button>());
+            Engine.Step(D);
+            Assert.Equal(11, backs);
+        }
         ErrorManager.Instance.PromptError(type, canvas, null);
         Assert.True(ErrorManager.Instance.GetIsPromptDisplayed());
         ErrorManager.Instance.ClearAllOpenErrorPrompts();
