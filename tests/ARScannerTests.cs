@@ -314,13 +314,20 @@ public class ARScannerTests
         Assert.False(gyro.enabled);
     }
 
-    [Fact]
-    public void SwipeCamera_DragAddsYaw_FlingDiesAway()
+    // The AR camera with its swipe, settled on a target straight ahead.
+    private Transform SwipeCamera()
     {
         Engine.Reset();
         Engine.SetSensors(true, true);
         var t = BuildCamera().transform;
         Pose(t, 0, 20, 0, 12);
+        return t;
+    }
+
+    [Fact]
+    public void SwipeCamera_DragAddsYaw_FlingDiesAway()
+    {
+        var t = SwipeCamera();
         Engine.TouchDown(0, new Vector2(500, 500));
         Pose(t, 0, 20, 0);
         for (int i = 1; i <= 5; i++) { Engine.TouchMove(0, new Vector2(500 + 40 * i, 500)); Pose(t, 0, 20, 0); }
@@ -339,11 +346,8 @@ public class ARScannerTests
     [Fact]
     public void SwipeCamera_TouchOverUI_LaterSwipeStillRotates()
     {
-        Engine.Reset();
-        Engine.SetSensors(true, true);
-        var t = BuildCamera().transform;
+        var t = SwipeCamera();
         Add<Image>("Button", null, typeof(Image)).transform.position = new Vector3(100, 100, 0);
-        Pose(t, 0, 20, 0, 12);
         Engine.TouchDown(0, new Vector2(100, 100));
         Engine.TouchUp(0, new Vector2(100, 100));
         Pose(t, 0, 20, 0, 3);
@@ -356,10 +360,7 @@ public class ARScannerTests
     [Fact]
     public void SwipeCamera_TapLiftedAtOnce_NextTouchStartsAfresh()
     {
-        Engine.Reset();
-        Engine.SetSensors(true, true);
-        var t = BuildCamera().transform;
-        Pose(t, 0, 20, 0, 12);
+        var t = SwipeCamera();
         Engine.TouchDown(0, new Vector2(500, 500));
         Pose(t, 0, 20, 0);
         // The swipe is read only when the tracked pose moves, so the frame of the lift goes unseen.
@@ -374,10 +375,7 @@ public class ARScannerTests
     [Fact]
     public void SwipeCamera_DragHeldStillThenReleased_DoesNotFling()
     {
-        Engine.Reset();
-        Engine.SetSensors(true, true);
-        var t = BuildCamera().transform;
-        Pose(t, 0, 20, 0, 12);
+        var t = SwipeCamera();
         Engine.TouchDown(0, new Vector2(500, 500));
         Engine.TouchMove(0, new Vector2(600, 500));
         Pose(t, 0, 20, 0, 4);
