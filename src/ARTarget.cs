@@ -122,33 +122,33 @@ public class ARTarget : MonoBehaviour, ITransitionEventListener
         borders.ForEach(n => MoveIn(n, 0.7f));
     }
 
-    private void MoveIn(RectTransform n, float speed)
+    private void MoveIn(RectTransform n, float duration)
     {
         n.DOKill();
 
-        n.DOLocalMove(originalPositions[n], speed).SetEase(animationCurve);
+        n.DOLocalMove(originalPositions[n], duration).SetEase(animationCurve);
         
         Image image = n.GetComponent<Image>();
 
         image.DOKill();
 
         // The fade takes a third of the move duration.
-        image.DOFade(0.75f, speed / 3.0f);
+        image.DOFade(0.75f, duration / 3.0f);
     }
 
-    private void MoveOut(RectTransform n, float speed)
+    private void MoveOut(RectTransform n, float duration)
     {
         n.DOKill();
 
         // Pushes each border outward along its original offset direction, to a distance of one
         // screen width.
-        n.DOLocalMove(originalPositions[n].normalized * Screen.width, speed);
+        n.DOLocalMove(originalPositions[n].normalized * Screen.width, duration);
         
         Image image = n.GetComponent<Image>();
 
         image.DOKill();
 
-        image.DOFade(0, speed / 3.0f);
+        image.DOFade(0, duration / 3.0f);
     }
 
     public void ToggleWobble(bool doWobble)

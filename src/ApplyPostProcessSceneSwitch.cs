@@ -13,7 +13,7 @@ public class ApplyPostProcessSceneSwitch : MonoBehaviour, ITransitionEventListen
         if (type == SceneChangeEventType.AfterSceneLoad)
         {            
             // Payloads with no category or no profile leave the current profiles unchanged.
-            if(transitionPayload.Category == null as CollectibleCategory) return;
+            if(transitionPayload.Category == null) return;
             if (transitionPayload.Category.PostProcessingProfile == null) return;
             
             var postProcessBehaviours = GetComponentsInChildren<PostProcessingBehaviour>(true);

@@ -51,21 +51,21 @@ public class AudioBehavior : MonoBehaviour {
     float oldPos4;
     float pos4;
 
-    bool bool1;
-    bool bool2;
-    bool bool3;
-    bool bool4;
+    bool stepArmed1;
+    bool stepArmed2;
+    bool stepArmed3;
+    bool stepArmed4;
 
-    float deltaY1;
-    float deltaY2;
-    float deltaY3;
-    float deltaY4;
+    float deltaX1;
+    float deltaX2;
+    float deltaX3;
+    float deltaX4;
     float prevTime;
 
-    float nextFootStepSound1;
-    float nextFootStepSound2;
-    float nextFootStepSound3;
-    float nextFootStepSound4;
+    float lastFootStepTime1;
+    float lastFootStepTime2;
+    float lastFootStepTime3;
+    float lastFootStepTime4;
 
     /// 
     /// Vocal Sounds
@@ -156,15 +156,15 @@ public class AudioBehavior : MonoBehaviour {
         }
 
         AudioListener.volume = 1;
-        bool1 = false;
-        bool2 = false;
-        bool3 = false;
-        bool4 = false;
+        stepArmed1 = false;
+        stepArmed2 = false;
+        stepArmed3 = false;
+        stepArmed4 = false;
 
-        nextFootStepSound1 = Time.time;
-        nextFootStepSound2 = Time.time;
-        nextFootStepSound3 = Time.time;
-        nextFootStepSound4 = Time.time;
+        lastFootStepTime1 = Time.time;
+        lastFootStepTime2 = Time.time;
+        lastFootStepTime3 = Time.time;
+        lastFootStepTime4 = Time.time;
 
         if (FootstepsAvailable)
         {
@@ -254,27 +254,25 @@ public class AudioBehavior : MonoBehaviour {
         if (frontRightFoot != null)
         {
             oldPos1 = pos1;
-            // Tracks the foot's local X relative to the body, not world Y, despite the deltaY
-            // names.
+            // Tracks the foot's local X relative to the body.
             pos1 = BodyCentre.transform.InverseTransformPoint(frontRightFoot.transform.position).x;
             // Per-frame change; pos starts at 0, so the first frame's delta equals the foot's full
             // offset.
-            deltaY1 = (pos1 - oldPos1);
+            deltaX1 = (pos1 - oldPos1);
 
-            if (deltaY1 < resetDistance)
+            if (deltaX1 < resetDistance)
             {
-                bool1 = true;
+                stepArmed1 = true;
             }
 
             // A step plays when an armed foot turns forward, at most once per FootstepTimeOut;
             // e.g. with 0.5 s timeout a second reversal 0.3 s later stays armed and fires after
             // 0.5 s.
-            if (bool1 && deltaY1 > 0 && (Time.time - nextFootStepSound1) > FootstepTimeOut)
+            if (stepArmed1 && deltaX1 > 0 && (Time.time - lastFootStepTime1) > FootstepTimeOut)
             {
-                bool1 = false;
+                stepArmed1 = false;
                 Footstep(frontRightFoot);
-                // Records the last play time despite the name.
-                nextFootStepSound1 = Time.time;
+                lastFootStepTime1 = Time.time;
             }
         }
 
@@ -283,18 +281,18 @@ public class AudioBehavior : MonoBehaviour {
             oldPos2 = pos2;
             pos2 = BodyCentre.transform.InverseTransformPoint(frontLeftFoot.transform.position).x;
             
-            deltaY2 = (pos2 - oldPos2);
+            deltaX2 = (pos2 - oldPos2);
                         
-            if (deltaY2 < resetDistance)
+            if (deltaX2 < resetDistance)
             {
-                bool2 = true;
+                stepArmed2 = true;
             }
            
-            if (bool2 && deltaY2 > 0 && (Time.time - nextFootStepSound2) > FootstepTimeOut)
+            if (stepArmed2 && deltaX2 > 0 && (Time.time - lastFootStepTime2) > FootstepTimeOut)
             {
-                bool2 = false;
+                stepArmed2 = false;
                 Footstep(frontLeftFoot);                
-                nextFootStepSound2 = Time.time;
+                lastFootStepTime2 = Time.time;
             }
            
         }
@@ -304,18 +302,18 @@ public class AudioBehavior : MonoBehaviour {
             oldPos3 = pos3;
             pos3 = BodyCentre.transform.InverseTransformPoint(rearLeftFoot.transform.position).x;
             
-            deltaY3 = (pos3 - oldPos3);
+            deltaX3 = (pos3 - oldPos3);
             
-            if (deltaY3 < resetDistance)
+            if (deltaX3 < resetDistance)
             {
-                bool3 = true;
+                stepArmed3 = true;
             }
            
-            if (bool3 && deltaY3 > 0 && (Time.time - nextFootStepSound3) > FootstepTimeOut)
+            if (stepArmed3 && deltaX3 > 0 && (Time.time - lastFootStepTime3) > FootstepTimeOut)
             {
-                bool3 = false;
+                stepArmed3 = false;
                 Footstep(rearLeftFoot);                
-                nextFootStepSound3 = Time.time;
+                lastFootStepTime3 = Time.time;
             }
             
         }
@@ -325,18 +323,18 @@ public class AudioBehavior : MonoBehaviour {
             oldPos4 = pos4;
             pos4 = BodyCentre.transform.InverseTransformPoint(rearRightFoot.transform.position).x;
             
-            deltaY4 = (pos4 - oldPos4);
+            deltaX4 = (pos4 - oldPos4);
             
-            if (deltaY4 < resetDistance)
+            if (deltaX4 < resetDistance)
             {
-                bool4 = true;
+                stepArmed4 = true;
             }
             
-            if (bool4 && deltaY4 > 0 && (Time.time - nextFootStepSound4) > FootstepTimeOut)
+            if (stepArmed4 && deltaX4 > 0 && (Time.time - lastFootStepTime4) > FootstepTimeOut)
             {
-                bool4 = false;
+                stepArmed4 = false;
                 Footstep(rearRightFoot);
-                nextFootStepSound4 = Time.time;
+                lastFootStepTime4 = Time.time;
             }
         }
     }

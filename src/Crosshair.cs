@@ -124,10 +124,10 @@ public class Crosshair : MonoBehaviour
             // distanceOffset places the crosshair 0.01 in front of the hit distance.
             var distance = gazeCaster.ProximityDistance - distanceOffset;
 
-            // Frustum height at that distance is 2·d·tan(fov/2): with fov 60 and d 2, hh ≈ 2.31,
+            // Frustum height at that distance is 2·d·tan(fov/2): with fov 60 and d 2, it is ≈ 2.31,
             // and at 15% the scale is ≈ 0.35. This keeps the on-screen size constant.
-            var hh = 2.0f * distance * Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
-            var s = hh * frustumHeightPercentage;
+            var frustumHeight = 2.0f * distance * Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
+            var s = frustumHeight * frustumHeightPercentage;
                 
             transform.localPosition = new Vector3(0, 0, distance);
             transform.localScale = identitySize * s;

@@ -38,8 +38,8 @@ public class DisablePostProcessLowFPS : MonoBehaviour
 
     private void ReplacePostProcessors()
     {
-        TALROVANStereoRender lVRCR = GetComponentInChildren<TALROVANStereoRender>();
-        if (lVRCR != null) lVRCR.ReplacePostProcess();
+        TALROVANStereoRender stereoRender = GetComponentInChildren<TALROVANStereoRender>();
+        if (stereoRender != null) stereoRender.ReplacePostProcess();
     }
 
     /// <summary>

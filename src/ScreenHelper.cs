@@ -59,10 +59,10 @@ public static class ScreenHelper {
             Debug.Log( "GetScreenSizeCM - DisplayMetricsAndroid succes. xdpi: " + xDPI + ", ydpi: " + yDPI );
         }
 
-        float width_In_inch  = (float)OrigionalScreenWidth / (float)xDPI;
+        float width_In_inch  = (float)OrigionalScreenWidth / xDPI;
         float width_In_cm   	= width_In_inch * 2.54f;
 
-        float height_In_inch = (float)OrigionalScreenHeight / (float)yDPI;
+        float height_In_inch = (float)OrigionalScreenHeight / yDPI;
         float height_In_cm  		= height_In_inch * 2.54f;
 
         if ( doRound ) {

@@ -11,18 +11,18 @@ public class WorldFade : MonoBehaviour
     public AnimationCurve TransitionCurve = new AnimationCurve(new Keyframe(0,0 ),new Keyframe(1,1 ));
     private float endtime;
     private float currenttime;
-    private Color c01;
-    private Color c02;
-    private Color c03;
-    private Color c04;
-    private Color c05;
-    private float f01;
-    private float f02;
-    private float f03;
-    private float f04;
-    private float f05;
-    private float f06;
-    private float f07;
+    private Color currentAtmosphereColor;
+    private Color currentLightSkyColor;
+    private Color currentDarkSkyColor;
+    private Color currentHorizonColor;
+    private Color currentGroundFogColor;
+    private float currentFogStart;
+    private float currentFogEnd;
+    private float currentStarscape;
+    private float currentWindPower;
+    private float currentCloudCover;
+    private float currentSunOrbit;
+    private float currentHorizonHeight;
    [SerializeField] private Color atmosphereColor;
    [SerializeField] private Color lightskyColor;
    [SerializeField] private Color darkSkyColor;
@@ -58,7 +58,7 @@ public class WorldFade : MonoBehaviour
             mat.SetColor("_DarkSkyColor", Color.black);
             mat.SetColor("_HorizonColor", Color.black);
             mat.SetColor("_GroundFogColor", Color.black);
-            RenderSettings.fogColor = c05;
+            RenderSettings.fogColor = currentGroundFogColor;
             // Start values for the fog distances, from which Update interpolates toward fogStart
             // and fogEnd.
             RenderSettings.fogEndDistance = -50;
@@ -138,40 +138,40 @@ public class WorldFade : MonoBehaviour
         if (Application.isPlaying && currenttime < 9)
         {           
                 currenttime += Time.deltaTime;
-                c01 = Color.Lerp(Color.black, atmosphereColor, TransitionCurve.Evaluate(currenttime / Duration));
-                mat.SetColor("_atmosphere", c01);
-                c02 = Color.Lerp(Color.black, lightskyColor, TransitionCurve.Evaluate(currenttime / Duration));
-                mat.SetColor("_LightSkyColor", c02);
-                c03 = Color.Lerp(Color.black, darkSkyColor, TransitionCurve.Evaluate(currenttime/ Duration));
-                mat.SetColor("_DarkSkyColor", c03);
-                c04 = Color.Lerp(Color.black, HorizonColor, TransitionCurve.Evaluate(currenttime/ Duration));
-                mat.SetColor("_HorizonColor", c04);
+                currentAtmosphereColor = Color.Lerp(Color.black, atmosphereColor, TransitionCurve.Evaluate(currenttime / Duration));
+                mat.SetColor("_atmosphere", currentAtmosphereColor);
+                currentLightSkyColor = Color.Lerp(Color.black, lightskyColor, TransitionCurve.Evaluate(currenttime / Duration));
+                mat.SetColor("_LightSkyColor", currentLightSkyColor);
+                currentDarkSkyColor = Color.Lerp(Color.black, darkSkyColor, TransitionCurve.Evaluate(currenttime/ Duration));
+                mat.SetColor("_DarkSkyColor", currentDarkSkyColor);
+                currentHorizonColor = Color.Lerp(Color.black, HorizonColor, TransitionCurve.Evaluate(currenttime/ Duration));
+                mat.SetColor("_HorizonColor", currentHorizonColor);
                 // LerpUnclamped lets a curve value above 1 push the fog color past GroundFogColor,
                 // while the Color.Lerp calls above stop at their targets.
-                c05 = Color.LerpUnclamped(Color.black, GroundFogColor, TransitionCurve.Evaluate((currenttime / Duration)*1));
-                mat.SetColor("_GroundFogColor", c05);
-                RenderSettings.fogColor = c05;            
+                currentGroundFogColor = Color.LerpUnclamped(Color.black, GroundFogColor, TransitionCurve.Evaluate((currenttime / Duration)*1));
+                mat.SetColor("_GroundFogColor", currentGroundFogColor);
+                RenderSettings.fogColor = currentGroundFogColor;            
                 // Fog distances use four times the curve time, so they finish at a quarter of
                 // Duration; with Duration 4 the fog distances arrive after 1 s and the colors
                 // after 4 s.
-                f01 = Mathf.LerpUnclamped(-50, fogStart, TransitionCurve.Evaluate((currenttime/ Duration)*4));
-                f02 = Mathf.LerpUnclamped(-49, fogEnd, TransitionCurve.Evaluate((currenttime / Duration)*4));
+                currentFogStart = Mathf.LerpUnclamped(-50, fogStart, TransitionCurve.Evaluate((currenttime/ Duration)*4));
+                currentFogEnd = Mathf.LerpUnclamped(-49, fogEnd, TransitionCurve.Evaluate((currenttime / Duration)*4));
                 ///set fog distances
-                RenderSettings.fogEndDistance = f02;
-                RenderSettings.fogStartDistance = f01;
+                RenderSettings.fogEndDistance = currentFogEnd;
+                RenderSettings.fogStartDistance = currentFogStart;
                 // Starscape starts from 1 and sun orbit from 0.8, matching the values set in
                 // Start.
-                f03 = Mathf.Lerp(1, Starscape, TransitionCurve.Evaluate(currenttime / Duration));
+                currentStarscape = Mathf.Lerp(1, Starscape, TransitionCurve.Evaluate(currenttime / Duration));
                 // Wind is not faded; its target value is written every frame.
-                f04 = WindPower;
-                f05 = Mathf.Lerp(0, CloudCover, TransitionCurve.Evaluate(currenttime / Duration));
-                f06 = Mathf.Lerp(0.8f, SunOrbit, TransitionCurve.Evaluate(currenttime / Duration));
-                f07 = Mathf.Lerp(0, HorizonHeight, TransitionCurve.Evaluate(currenttime / Duration));
-                mat.SetFloat("_Starscape", f03);
-                mat.SetFloat("_Wind", f04);
-                mat.SetFloat("_CloudCover", f05);
-                mat.SetFloat("_SunOrbit", f06);
-                mat.SetFloat("_HorizonHeight", f07);           
+                currentWindPower = WindPower;
+                currentCloudCover = Mathf.Lerp(0, CloudCover, TransitionCurve.Evaluate(currenttime / Duration));
+                currentSunOrbit = Mathf.Lerp(0.8f, SunOrbit, TransitionCurve.Evaluate(currenttime / Duration));
+                currentHorizonHeight = Mathf.Lerp(0, HorizonHeight, TransitionCurve.Evaluate(currenttime / Duration));
+                mat.SetFloat("_Starscape", currentStarscape);
+                mat.SetFloat("_Wind", currentWindPower);
+                mat.SetFloat("_CloudCover", currentCloudCover);
+                mat.SetFloat("_SunOrbit", currentSunOrbit);
+                mat.SetFloat("_HorizonHeight", currentHorizonHeight);           
         }
     }    
 }

@@ -62,8 +62,8 @@ namespace CYTELIX.SceneTransitions {
 			}
 
 			// Every matching entry needs a prefab carrying a BaseSceneTransition, or this throws.
-			GameObject prefab = Instantiate( result.ResourceTransitionPrefab.gameObject );
-            return prefab.GetComponent<BaseSceneTransition>();
+			GameObject instance = Instantiate( result.ResourceTransitionPrefab.gameObject );
+            return instance.GetComponent<BaseSceneTransition>();
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace CYTELIX.SceneTransitions {
 			transitionHandler = GetComponent<SceneTransitionHandler>();
 			// Resolved from the active scene's name. It falls back to the enum's default when no
 			// value matches.
-			currentSceneType = GetStartupSceneName( currentSceneType );
+			currentSceneType = GetActiveSceneType( currentSceneType );
 		}
 
 		//-------------------------------------------------------------------
@@ -55,7 +55,7 @@ namespace CYTELIX.SceneTransitions {
 		private IEnumerator LoadScene( string sceneName, BaseTransitionPayload transitionPayload ) {
 			IsBusy = true;
 
-			currentSceneType = GetStartupSceneName( currentSceneType );
+			currentSceneType = GetActiveSceneType( currentSceneType );
 			// Events in order: BeforeFadeOut, BeforeSceneLoad, AfterSceneLoad,
 			// AfterSaveDataRestored, BeforeFadeIn, AfterFadeIn. Transitions may add
 			// OverlayOpaqueIn and OverlayOpaqueOut.
@@ -87,7 +87,7 @@ namespace CYTELIX.SceneTransitions {
 
 			// Falls back to the payload's target when the loaded scene name matches no enum value,
 			// as with a CustomSceneName.
-			currentSceneType = GetStartupSceneName( transitionPayload.TargetSceneType );
+			currentSceneType = GetActiveSceneType( transitionPayload.TargetSceneType );
 
 			SceneTransitionEventDispatcher.DispatchSceneChangeEvent( SceneChangeEventType.AfterSceneLoad, transitionPayload );
 			// Waiting one frame between events lets listeners act on the previous event.
@@ -110,7 +110,7 @@ namespace CYTELIX.SceneTransitions {
 			SceneTransitionEventDispatcher.DispatchSceneChangeEvent( SceneChangeEventType.AfterFadeIn, transitionPayload );
 		}
 
-		private SceneType GetStartupSceneName( SceneType current ) {
+		private SceneType GetActiveSceneType( SceneType current ) {
 			// The comparison ignores case: a scene named mainmenu matches the value MainMenu.
 			var activeScene = SceneManager.GetActiveScene().name.ToLower();
 
