@@ -162,8 +162,8 @@ public class CollectibleTrackerOceans : MonoBehaviour, ITrackableEventHandler
             child.gameObject.SetActive(value);
         }
 
-        Renderer[] rendererC = GetComponentsInChildren<Renderer>(true);
-        foreach (var c in rendererC)
+        Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+        foreach (var c in renderers)
         {
             c.enabled = value;
         }

@@ -65,8 +65,8 @@ public class FollowSpines : MonoBehaviour
       if (UseYOnly)
       {
         // Restores the animated local X and Z so only the yaw follows the target.
-        var idEuler = prevRotation.eulerAngles;
-        data.LookAtObject.localEulerAngles = new Vector3(idEuler.x, data.LookAtObject.localEulerAngles.y, idEuler.z);
+        var prevEuler = prevRotation.eulerAngles;
+        data.LookAtObject.localEulerAngles = new Vector3(prevEuler.x, data.LookAtObject.localEulerAngles.y, prevEuler.z);
       }
 
       // Adds back the animation's deviation from the rest pose, so the bone still plays its

@@ -63,7 +63,7 @@ public class GazeAudioListener : MonoBehaviour
         StartCoroutine(PlayAudioClip(onGazeOutRecursiveClip));
     }
 
-    IEnumerator PlayAudioClip(AudioClip onTakeFocusClip)
+    IEnumerator PlayAudioClip(AudioClip clip)
     {
         // The callers stop an earlier call still fading, so only the newest clip plays. Kills any
         // running fade so it cannot lower the volume of the new clip.
@@ -87,7 +87,7 @@ public class GazeAudioListener : MonoBehaviour
         // When Enabled is off, playing audio still fades and stops, but no new clip starts.
         if (Enabled)
         {
-            audioSource.clip = onTakeFocusClip;
+            audioSource.clip = clip;
             audioSource.volume = audioIdentityVolume;
             audioSource.Play();
         }

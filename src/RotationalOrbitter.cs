@@ -32,9 +32,9 @@ public class RotationalOrbitter : MonoBehaviour
     if (Orbitor == null)
       return;
 
-    var dirFromOrbitorToCamera = ((Orbitor.gameObject.transform.position) - Camera.main.transform.position).normalized;
+    var dirFromCameraToOrbitor = ((Orbitor.gameObject.transform.position) - Camera.main.transform.position).normalized;
     // Negative dot means the orbiter is behind the main camera.
-    var angleFromMainCamera = Vector3.Dot(Camera.main.transform.forward, dirFromOrbitorToCamera);
+    var angleFromMainCamera = Vector3.Dot(Camera.main.transform.forward, dirFromCameraToOrbitor);
     var outFovActive = angleFromMainCamera < 0f;
 
     // Orbits faster while unseen so it returns to view sooner.

@@ -17,20 +17,20 @@ public class SimpleHeigthPanner : MonoBehaviour
     if (timer>=timerMax)
     {
       timer = 0;
-      var near = 0;
+      var candidate = 0;
 
       // Up to 10 tries to draw a value different from the previous one; Range(-3,3) on ints yields
       // -3 to 2.
       for (int i = 0; i < 10; i++)
       {
-        near = UnityEngine.Random.Range(-3,3);
-        if (near != rnd)
+        candidate = UnityEngine.Random.Range(-3,3);
+        if (candidate != rnd)
         { 
           break;
         }
       }
 
-      rnd = near;
+      rnd = candidate;
       // The net offset is rnd times HeigthOffsetRandomization; e.g. rnd 2 with 4 gives 8.
       newHeigth = (rnd + 1) * HeigthOffsetRandomization;
       newHeigth -= (1 * HeigthOffsetRandomization );

@@ -106,7 +106,7 @@ public class SimpleWatertagetLimit : MonoBehaviour , IWorldEventListener
         Vector3 lookPos = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z);
         // Looking at a point 1000 units along the camera forward makes the prop face the same way
         // as the camera instead of toward it.
-        Vector3 newPos2 = lookPos + Camera.main.transform.forward * 1000;
-        transform.LookAt(newPos2);
+        Vector3 lookTarget = lookPos + Camera.main.transform.forward * 1000;
+        transform.LookAt(lookTarget);
     }
 }

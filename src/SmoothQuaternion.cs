@@ -76,7 +76,7 @@ public class SmoothQuaternion : SmoothValue.Internal.SmoothValueBase<Quaternion,
         //is aim already correct
         if (cForward == tForward && cUp == tUp)
         {
-            // Nothing is stepped here, and currentAcceleration keeps its previous value.
+            // Nothing is stepped here, and currentVelocity keeps its previous value.
             return Quaternion.LookRotation(cForward, cUp);
         }
 
@@ -118,13 +118,13 @@ public class SmoothQuaternion : SmoothValue.Internal.SmoothValueBase<Quaternion,
 
         // create and return the new rotation quaternion from the new forward and up directions
         Quaternion rotation = Quaternion.LookRotation(newForward, newUp);
-        currentAcceleration = (rotation * Quaternion.Inverse(Quaternion.LookRotation(cForward, cUp))).eulerAngles / deltaTime;
+        currentVelocity = (rotation * Quaternion.Inverse(Quaternion.LookRotation(cForward, cUp))).eulerAngles / deltaTime;
 
         if (RemapVelocity180)
         {
-            currentAcceleration.x = RemapAngle(currentAcceleration.x);
-            currentAcceleration.y = RemapAngle(currentAcceleration.y);
-            currentAcceleration.z = RemapAngle(currentAcceleration.z);
+            currentVelocity.x = RemapAngle(currentVelocity.x);
+            currentVelocity.y = RemapAngle(currentVelocity.y);
+            currentVelocity.z = RemapAngle(currentVelocity.z);
         }
 
         return rotation;

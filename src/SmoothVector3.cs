@@ -30,27 +30,27 @@ public class SmoothVector3 : SmoothValue.Internal.SmoothValueBase<Vector3, Vecto
         Vector3 desiredVelocity = distance > 0f ? toTarget / distance * allowedSpeed : Vector3.zero;
 
         // Steering and speeding up are limited by the acceleration.
-        Vector3 change = desiredVelocity - currentAcceleration;
+        Vector3 change = desiredVelocity - currentVelocity;
         float maxChange = accelerationSpeed * deltaTime;
         if (change.magnitude > maxChange)
         {
             change = change.normalized * maxChange;
         }
-        currentAcceleration += change;
+        currentVelocity += change;
 
         // Braking is not: the speed is cut to the allowed speed at once.
-        if (currentAcceleration.magnitude > allowedSpeed)
+        if (currentVelocity.magnitude > allowedSpeed)
         {
-            currentAcceleration = currentAcceleration.normalized * allowedSpeed;
+            currentVelocity = currentVelocity.normalized * allowedSpeed;
         }
 
-        Vector3 step = currentAcceleration * deltaTime;
+        Vector3 step = currentVelocity * deltaTime;
 
         // A step that would reach or pass the target ends on it, at rest.
         if (Vector3.Dot(step, toTarget) >= distance * distance)
         {
             currentValue = targetValue;
-            currentAcceleration = Vector3.zero;
+            currentVelocity = Vector3.zero;
         }
         else
         {

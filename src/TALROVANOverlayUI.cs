@@ -82,12 +82,12 @@ public class TALROVANOverlayUI : MonoBehaviour
 
             float buttonSize = Screen.height * buttonRelativeDrawSize;
 
-            float oversize = buttonSize * tweenScale;
+            float scaledSize = buttonSize * tweenScale;
             // Offsetting by half the shrink keeps the scaled icon centred on its unscaled
             // position; the margin is a quarter of the icon size.
-            float halfOff = (buttonSize - oversize) / 2f;
+            float halfOff = (buttonSize - scaledSize) / 2f;
             float margin = buttonSize * 0.25f;
-            Rect buttonRect = new Rect(halfOff + margin, (halfOff + margin), oversize, oversize);
+            Rect buttonRect = new Rect(halfOff + margin, (halfOff + margin), scaledSize, scaledSize);
             Graphics.DrawTexture(buttonRect, closeButtonImage);
             GL.PopMatrix();
         }

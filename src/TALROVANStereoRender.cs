@@ -183,12 +183,12 @@ public class TALROVANStereoRender : MonoBehaviour {
         // Bottom offset as a fraction of screen height. Subtracting half the eye distance lowers
         // the viewport. With 3.1, 5.3 and a 6.5 cm tall screen, (3.1 - 2.65) / 6.5 ≈ 0.069.
         float distToFloor = (CardboardFloorDistance - (CardboardEyeDistance / 2.0f)) / phoneSize.y; //减去CardboardEyeDistance / 2.0f是由于之前的计算仅考虑了FOV60的情况，90度Viewport FOV缩小了一般，所以Viewport的高度也减半了，距离下方边缘就会多出一大块，此处进行一些修正。
-        float leftEyeX = xSide / 2.0f;
+        float eyeWidth = xSide / 2.0f;
 
         // The two eye rects meet at the horizontal centre, 0.5. The left rect ends there and the
         // right rect starts there, with the same width and height.
-        leftEyeScreenRect = new Rect(0.5f - leftEyeX, distToFloor, leftEyeX, ySide);
-        rightEyeScreenRect = new Rect(0.5f, distToFloor, leftEyeX, ySide);
+        leftEyeScreenRect = new Rect(0.5f - eyeWidth, distToFloor, eyeWidth, ySide);
+        rightEyeScreenRect = new Rect(0.5f, distToFloor, eyeWidth, ySide);
 
         float left = leftEyeScreenRect.xMin * Screen.width;
         float bottom = leftEyeScreenRect.yMin * Screen.height;
@@ -196,13 +196,13 @@ public class TALROVANStereoRender : MonoBehaviour {
         float top = rightEyeScreenRect.yMax * Screen.height;
 
         // This is the same value as bottom above, since leftEyeScreenRect.yMin equals distToFloor.
-        float bw = distToFloor * Screen.height; //screen offset from bottom
+        float bottomOffset = distToFloor * Screen.height; //screen offset from bottom
 
         float height = Mathf.CeilToInt(top - bottom);
         // Converted to GUI-style pixel space with the origin at the top, so y is measured down
         // from the top edge. Width and height are rounded up so the overflow texture covers every
         // covered pixel.
-        fullPixelRect = new Rect(left, Screen.height - height - bw, Mathf.CeilToInt(right - left), height);
+        fullPixelRect = new Rect(left, Screen.height - height - bottomOffset, Mathf.CeilToInt(right - left), height);
 
 
         // See if we're on a device with too small a screen, or we rolled our

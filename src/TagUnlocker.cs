@@ -125,14 +125,14 @@ public class TagUnlocker : MonoBehaviour
 
         public void HandleUnlock()
         {
-            foreach (var item in originalMaterialMap)
+            foreach (var entry in originalMaterialMap)
             {
-                Renderer renderer = item.Key;
+                Renderer renderer = entry.Key;
                 if (this.item.IsUnlocked)
                 {
                     // Restores the array captured at cache time, so unlocking after locking brings
                     // back the original look.
-                    renderer.materials = item.Value;
+                    renderer.materials = entry.Value;
                 }
                 else
                 {

@@ -46,12 +46,12 @@ public class VRSceneNavigationItem : BaseSceneNavigationItem
     {
         // Includes inactive children, and reading material gives each renderer its own instance so
         // alpha changes stay per item.
-        var childrenOfReticle = GetComponentsInChildren<MeshRenderer>(true);
-        for (int i = 0; i < childrenOfReticle.Length; i++)
+        var childRenderers = GetComponentsInChildren<MeshRenderer>(true);
+        for (int i = 0; i < childRenderers.Length; i++)
         {
-            if (childrenOfReticle[i].material != null)
+            if (childRenderers[i].material != null)
             {
-                childrenOfReticle[i].material.SetFloat("_Alpha", value);
+                childRenderers[i].material.SetFloat("_Alpha", value);
             }
         }
     }

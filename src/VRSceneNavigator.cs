@@ -47,12 +47,12 @@ public class VRSceneNavigator: BaseSceneNavigator
 
     private void SetAlpha(float value)
     {
-        var childrenOfReticle = navigatorButton.gameObject.GetComponentsInChildren<MeshRenderer>(true);
-        for (int i = 0; i < childrenOfReticle.Length; i++)
+        var childRenderers = navigatorButton.gameObject.GetComponentsInChildren<MeshRenderer>(true);
+        for (int i = 0; i < childRenderers.Length; i++)
         {
-            if (childrenOfReticle[i].material != null)
+            if (childRenderers[i].material != null)
             {
-                childrenOfReticle[i].material.SetFloat("_Alpha", value);
+                childRenderers[i].material.SetFloat("_Alpha", value);
             }
         }
     }

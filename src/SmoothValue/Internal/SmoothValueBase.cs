@@ -1,7 +1,7 @@
 namespace SmoothValue.Internal
 {
     /// <summary>
-    /// A value that moves toward a target with limited acceleration and speed. currentAcceleration
+    /// A value that moves toward a target with limited acceleration and speed. currentVelocity
     /// holds the current rate of change, per second.
     /// </summary>
     public abstract class SmoothValueBase<T, TVelocity>
@@ -11,7 +11,7 @@ namespace SmoothValue.Internal
         public float deaccelerateSpeed = 1f;
 
         protected T currentValue;
-        protected TVelocity currentAcceleration;
+        protected TVelocity currentVelocity;
 
         //constructor
         protected SmoothValueBase()
@@ -44,12 +44,12 @@ namespace SmoothValue.Internal
 
         public virtual TVelocity GetCurrentVelocity()
         {
-            return currentAcceleration;
+            return currentVelocity;
         }
 
         public void SetCurrentVelocity(TVelocity velocity)
         {
-            currentAcceleration = velocity;
+            currentVelocity = velocity;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace SmoothValue.Internal
         public virtual void Reset(T startValue)
         {
             currentValue = startValue;
-            currentAcceleration = default(TVelocity);
+            currentVelocity = default(TVelocity);
         }
 
         public abstract T MoveToTarget(T targetValue, float deltaTime);

@@ -140,17 +140,17 @@ namespace UnityEngine.UI.Extensions  {
         {
             // Rows are 1-based and row 1 is the top. With 3 rows, row 1 maps to 1, row 2 to 0.5
             // and row 3 to 0.
-            float i = 1;
+            float position = 1;
             if (rowCount == 1)
             {
-                return i;
+                return position;
             }
             else
             {
                 PageIndex = Mathf.Clamp(PageIndex, 1, rowCount);
-                i = (stepSize * PageIndex) - stepSize;
-                i = System.Math.Abs(1 - i);
-                return i;
+                position = (stepSize * PageIndex) - stepSize;
+                position = System.Math.Abs(1 - position);
+                return position;
             }
             
         }
@@ -187,10 +187,10 @@ namespace UnityEngine.UI.Extensions  {
 		/// <returns>The current row.</returns>
 		int GetCurrentRow()
 		{
-			int i = 1;
+			int row = 1;
 			if (rowCount == 1)
             {
-                return i;
+                return row;
             }
             else
             {    
@@ -199,8 +199,8 @@ namespace UnityEngine.UI.Extensions  {
                 float normalizedRow = Mathf.Clamp01(Mathf.Abs(1 - scrollRect.verticalNormalizedPosition));            
                 float calculatedRow = (normalizedRow / stepSize);
                 int rowNumber = Mathf.RoundToInt(calculatedRow);
-                i = rowNumber + 1;
-                return i;
+                row = rowNumber + 1;
+                return row;
             }
 		}
 		/// <summary>
