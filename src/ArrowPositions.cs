@@ -31,7 +31,7 @@ public class ArrowPositions : MonoBehaviour
     float MapToValueBasedOnScreenAspectRatio(float minValue, float maxValue, float minScreenAspectRatio = 1.334f, float maxScreenAspectRatio = 1.778f)
     {
         float fullScreenRatio = maxScreenAspectRatio - minScreenAspectRatio;
-        float currentScreenRatio = Mathf.Clamp((float)Screen.width / (float)Screen.height, minScreenAspectRatio, maxScreenAspectRatio);
+        float currentScreenRatio = Mathf.Clamp((float)Screen.width / Screen.height, minScreenAspectRatio, maxScreenAspectRatio);
         float missingScreenRatio = maxScreenAspectRatio - currentScreenRatio;
 
         float absMov = Mathf.Abs(maxValue - minValue);

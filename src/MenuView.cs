@@ -281,8 +281,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
         {
             CollectibleCategory defaultCategory = Array.Find(categories, delegate (CollectibleCategory category)
             {
-                bool defaultBackground = true;
-                return category.defaultVfxBackground == defaultBackground;
+                return category.defaultVfxBackground;
             });
 
             backgroundVFX.SetNewVFX(defaultCategory);
@@ -302,7 +301,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
             // A category's sibling index under the scroll content is its scroll index, so it is
             // turned into the same normalized position as in NavigateToCategoryByIndex.
             int index = GetComponentsInChildren<CategoryView>().FirstOrDefault(c => c.Category == transitionPayload.Category).transform.GetSiblingIndex();
-            categoryScrollRect.horizontalNormalizedPosition = (float)index / (float)this.CategoriesLength;
+            categoryScrollRect.horizontalNormalizedPosition = (float)index / this.CategoriesLength;
             menuButtonsView.ResetInfo();
         }
     }
@@ -344,7 +343,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
         {
             // The tween hides the menu buttons when it starts. The instant path below refreshes
             // the info right away instead.
-            categoryScrollRect.DOHorizontalNormalizedPos((float)index / (float)this.CategoriesLength, 0.75f).OnStart(() =>
+            categoryScrollRect.DOHorizontalNormalizedPos((float)index / this.CategoriesLength, 0.75f).OnStart(() =>
             {
                 menuButtonsView.Hide();
     
@@ -352,7 +351,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
         }
         else
         {
-            categoryScrollRect.horizontalNormalizedPosition = (float)index / (float)this.CategoriesLength;
+            categoryScrollRect.horizontalNormalizedPosition = (float)index / this.CategoriesLength;
             menuButtonsView.ResetInfo();
         }
 	}
@@ -365,7 +364,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
         int index = PlayerPrefs.GetInt("most_recent_unlocked_card_category_index");
         if (index > 0)
         {
-            categoryScrollRect.horizontalNormalizedPosition = (float)index / (float)this.CategoriesLength;
+            categoryScrollRect.horizontalNormalizedPosition = (float)index / this.CategoriesLength;
             menuButtonsView.ResetInfo();
             PlayerPrefs.SetInt("most_recent_unlocked_card_category_index", -1);
         }
@@ -644,8 +643,7 @@ public class MenuView : MonoBehaviour, ITransitionEventListener
             BackgroundVFX backgroundVFX = FindObjectOfType<BackgroundVFX>();
             CollectibleCategory defaultCategory = Array.Find(categories, delegate (CollectibleCategory category)
             {
-                bool defaultBackground = true;
-                return category.defaultVfxBackground == defaultBackground;
+                return category.defaultVfxBackground;
             });
 
             backgroundVFX.SetNewVFX(defaultCategory);

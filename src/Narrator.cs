@@ -44,7 +44,7 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
         if(offScreenAnchor)
         {
             transform.SetParent(offScreenAnchor.transform);
-            transform.localPosition = new Vector3(0, 0, 0);
+            transform.localPosition = Vector3.zero;
         }
     }
 
@@ -184,7 +184,7 @@ public class Narrator : MonoBehaviour, ITransitionEventListener
         if (targetAnchor == offScreenAnchor && distance < 2f && narratorOnScreen)
         {            
             transform.SetParent(offScreenAnchor.transform);
-            transform.localPosition = new Vector3(0, 0, 0);
+            transform.localPosition = Vector3.zero;
             narratorOnScreen = false;
         }
 

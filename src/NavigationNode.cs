@@ -263,7 +263,7 @@ public class NavigationNode : MonoBehaviour, IWorldEventListener
 
 		DOTween.Kill(canvas.transform);
 		myCollider.enabled = false;
-		Tween tween = canvas.transform.DOScale(0, 0.45f).SetEase(Ease.InExpo).OnComplete(() =>
+		Tween tween = canvas.transform.DOScale(0, duration).SetEase(Ease.InExpo).OnComplete(() =>
 		{
 			gameObject.SetActive(false);
 		}).SetDelay(delay);

@@ -74,6 +74,6 @@ public static class ScreenHelper {
     }
 
     public static float GetResolutionChangedRatio() {
-        return (float)Screen.width / (float)OrigionalScreenWidth;
+        return (float)Screen.width / OrigionalScreenWidth;
     }
 }

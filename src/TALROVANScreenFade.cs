@@ -76,7 +76,7 @@ public class TALROVANScreenFade : MonoBehaviour
         }
 
         GL.PushMatrix();
-        GL.LoadPixelMatrix(0f, (float)Screen.width, (float)Screen.height, 0f);
+        GL.LoadPixelMatrix(0f, Screen.width, Screen.height, 0f);
         Graphics.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), white, Material);
         GL.PopMatrix();
     }

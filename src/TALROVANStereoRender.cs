@@ -347,7 +347,7 @@ public class TALROVANStereoRender : MonoBehaviour {
         {
             GL.PushMatrix();
 
-            GL.LoadPixelMatrix(0f, (float)Screen.width, (float)Screen.height, 0f);
+            GL.LoadPixelMatrix(0f, Screen.width, Screen.height, 0f);
             // Blits the side-by-side overflow texture onto the physical eye area of the screen.
             Graphics.DrawTexture(fullPixelRect, screenOverflowRT, drawTextureBlitMaterial);
             GL.PopMatrix();
@@ -467,7 +467,7 @@ public class TALROVANStereoRender : MonoBehaviour {
         {
             RenderTexture.active = flipOutputRT;
             GL.PushMatrix();
-            GL.LoadPixelMatrix(0f, (float)Screen.width, (float)Screen.height, 0f);
+            GL.LoadPixelMatrix(0f, Screen.width, Screen.height, 0f);
             Rect tempRect = fullPixelRect;
             tempRect.xMin = Mathf.Max(0, tempRect.xMin);
             tempRect.xMax = Mathf.Min(Screen.width, tempRect.xMax);

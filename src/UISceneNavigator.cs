@@ -61,7 +61,7 @@ public class UISceneNavigator : BaseSceneNavigator
                 iNavigationItem.gameObject.SetActive(true);
                 var pos = iNavigationItem.transform.localPosition;
                 var scale = iNavigationItem.transform.localScale;
-                iNavigationItem.transform.localScale = new Vector3(0f, 0f, 0f);
+                iNavigationItem.transform.localScale = Vector3.zero;
                 // Each item starts 100 units lower at zero scale and rises into place; with a 0.15
                 // s stagger the third item (i = 2) starts at 0.3 s.
                 iNavigationItem.transform.localPosition = iNavigationItem.transform.localPosition - new Vector3(0f, 100f, 0f);

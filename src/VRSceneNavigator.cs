@@ -93,7 +93,7 @@ public class VRSceneNavigator: BaseSceneNavigator
                 iNavigationItem.gameObject.SetActive(true);
                 var pos = iNavigationItem.transform.localPosition;
                 var scale = iNavigationItem.transform.localScale;
-                iNavigationItem.transform.localScale = new Vector3(0f, 0f, 0f);
+                iNavigationItem.transform.localScale = Vector3.zero;
                 // Items slide in from 0.25 units along +x while growing from zero scale, 0.15 s
                 // apart.
                 iNavigationItem.transform.localPosition = iNavigationItem.transform.localPosition + new Vector3(0.25f, 0f, 0f);

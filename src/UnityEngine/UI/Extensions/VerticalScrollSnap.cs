@@ -102,11 +102,11 @@ namespace UnityEngine.UI.Extensions  {
 			// One child of the content is left out of the count. For example, 13 children with 4
 			// items per row gives 12 / 4 = 3 rows.
 			int childCount = screenContainer.childCount - 1;
-			float calculatedrowCount = ((float)childCount / (float)gridLayoutSorter.GetNumberOfItemsOnRow);
+			float calculatedrowCount = ((float)childCount / gridLayoutSorter.GetNumberOfItemsOnRow);
 			rowCount = Mathf.CeilToInt(calculatedrowCount);			
 			// Rows are spread evenly over 0..1, so with 3 rows the step is 0.5. With a single row
 			// the step is infinite, which is why the row helpers return early when rowCount == 1.
-			stepSize = 1f / (float)(rowCount - 1);
+			stepSize = 1f / (rowCount - 1);
 			scrollSpeed = defaultScrollSpeed;
 		}
 
