@@ -25,7 +25,7 @@ public class GameSceneTests
         }
     }
 
-    private const float D = 0.05f;
+    private const float Frame = 0.05f;
     private static int drawn;
     private TALROVANCamRig3 rig;
     private TALROVANMouse360Cam cam360;
@@ -137,7 +137,7 @@ public class GameSceneTests
         Engine.LoadScene("Boot");
         Engine.Step();
         SceneTransitionManager.Instance.SwitchScenes(new ARTransitionPayload { TargetSceneType = target, CustomSceneName = "Reef", Category = category, CollectionLayout = ECollectionLayout.Dinos });
-        Engine.RunUntil(() => !SceneTransitionManager.IsBusy, 5f, D);
+        Engine.RunUntil(() => !SceneTransitionManager.IsBusy, 5f, Frame);
     }
 
     private static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
@@ -153,8 +153,8 @@ public class GameSceneTests
 
     private void AssertSwitched(SceneType type, string sceneName)
     {
-        Engine.Step(D);
-        Engine.RunUntil(() => !SceneTransitionManager.IsBusy, 5f, D);
+        Engine.Step(Frame);
+        Engine.RunUntil(() => !SceneTransitionManager.IsBusy, 5f, Frame);
         Assert.Equal(sceneName, SceneManager.GetActiveScene().name);
         Assert.Equal(type, Spy.Last.TargetSceneType);
         Assert.Equal(sceneName == "Menu2D" ? null : "Reef", Spy.Last.CustomSceneName);
@@ -179,7 +179,7 @@ public class GameSceneTests
         Assert.Equal(!vr, ui360.gameObject.activeSelf);
         Assert.Equal(!other, cam360.GetComponent<AudioListener>().enabled && stereo.GetComponent<AudioListener>().enabled);
         Assert.InRange(fade.color.a, 0.3f, 0.9f);
-        Engine.Run(1f, D);
+        Engine.Run(1f, Frame);
         Assert.Equal(0f, fade.color.a);
         Near(anchor.position, rig.transform.position);
         Near(btnAnchor.position, btnFollower.position);
@@ -212,7 +212,7 @@ public class GameSceneTests
         Assert.True(drawn > 0);
         SceneTransitionEventDispatcher.DispatchSceneChangeEvent(SceneChangeEventType.OverlayOpaqueIn, Spy.Last);
         int before = drawn;
-        Engine.Run(0.2f, D);
+        Engine.Run(0.2f, Frame);
         Assert.Equal(before, drawn);
     }
 
@@ -221,21 +221,21 @@ public class GameSceneTests
         for (int i = 0; i < xy.Length; i += 2)
         {
             Engine.TouchMove(0, new Vector2(xy[i], xy[i + 1]));
-            Engine.Step(D);
+            Engine.Step(Frame);
         }
     }
 
     private static void Down(float x, float y)
     {
         Engine.TouchDown(0, new Vector2(x, y));
-        Engine.Step(D);
+        Engine.Step(Frame);
     }
 
     private static void Release()
     {
         Engine.TouchUp(0, Input.mousePosition);
-        Engine.Step(D);
-        Engine.Step(D);
+        Engine.Step(Frame);
+        Engine.Step(Frame);
     }
 
     [Fact]
@@ -254,10 +254,10 @@ public class GameSceneTests
         Move(160, -20);
         float moved = t.eulerAngles.y;
         Release();
-        Engine.Run(1f, D);
+        Engine.Run(1f, Frame);
         float settled = t.eulerAngles.y;
         Assert.InRange(settled, moved - 40f, moved - 5f);
-        Engine.Run(0.5f, D);
+        Engine.Run(0.5f, Frame);
         Assert.Equal(settled, t.eulerAngles.y);
 
         Down(200, 100);
@@ -265,7 +265,7 @@ public class GameSceneTests
         Release();
         cam360.ResetOrientation();
         Quaternion stopped = t.rotation;
-        Engine.Run(0.5f, D);
+        Engine.Run(0.5f, Frame);
         Assert.Equal(stopped, t.rotation);
 
         WorldEventDispatcher.Instance.DispatchEvent(WorldEventType.NavigationNode_Clicked, null);
@@ -282,9 +282,9 @@ public class GameSceneTests
 
         float yaw = t.eulerAngles.y;
         rig.TweenYaw(yaw + 30f, 0.5f, Ease.Linear);
-        Engine.Run(0.3f, D);
+        Engine.Run(0.3f, Frame);
         Assert.InRange(Mathf.DeltaAngle(yaw, t.eulerAngles.y), 5f, 25f);
-        Engine.Run(0.5f, D);
+        Engine.Run(0.5f, Frame);
         Euler(0, yaw + 30f, t);
     }
 
@@ -322,7 +322,7 @@ public class GameSceneTests
     {
         Down(x, y);
         Engine.TouchUp(0, new Vector2(x, y));
-        Engine.Step(D);
+        Engine.Step(Frame);
     }
 
     [Fact]
@@ -333,11 +333,11 @@ public class GameSceneTests
         int closed = 0;
         stereo.GetComponent<TALROVANOverlayUI>().OnButtonClose.AddListener(() => closed++);
         Tap(960, 540);
-        Engine.Run(0.5f, D);
+        Engine.Run(0.5f, Frame);
         Assert.Equal(0, closed);
         Tap(50, 1050);
         Tap(50, 1050);
-        Engine.Run(0.5f, D);
+        Engine.Run(0.5f, Frame);
         Assert.Equal(1, closed);
         AssertSwitched(SceneType.GameScene2D, "Reef");
     }
@@ -349,7 +349,7 @@ public class GameSceneTests
         Boot(SceneType.GameSceneVR);
         UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<NavigationMotionController>());
         Tap(50, 1050);
-        Engine.Run(0.5f, D);
+        Engine.Run(0.5f, Frame);
         item = null;
         AssertSwitched(SceneType.GameScene2D, "Reef");
     }
@@ -371,12 +371,12 @@ public class GameSceneTests
         Transform t = stereo.transform;
         Euler(0, 0, t);
         Gyro(50);
-        Engine.Run(1f, D);
+        Engine.Run(1f, Frame);
         Euler(0, 30, t);
         rig.ResetOrientation();
         Euler(0, 0, t);
         rig.TweenYaw(-90, 0.5f, Ease.Linear);
-        Engine.Run(1f, D);
+        Engine.Run(1f, Frame);
         Euler(0, 270, t);
     }
 
@@ -397,14 +397,14 @@ public class GameSceneTests
         for (int pass = 0; pass < 2 && popup != null; pass++)
         {
             Engine.Click(vrButton);
-            Engine.Step(D);
+            Engine.Step(Frame);
             Transform prompt = ui360.Find(popup + "(Clone)");
             Assert.True(ErrorManager.Instance.GetIsPromptDisplayed());
             Assert.InRange(prompt.GetChild(0).localScale.x, 0.01f, 0.99f);
-            Engine.Run(0.3f, D);
+            Engine.Run(0.3f, Frame);
             Assert.Equal(Vector3.one, prompt.GetChild(0).localScale);
             Engine.Click(prompt.Find(pass == 0 || popup == "NoGyro" ? "Content/Back" : "Content/Continue").GetComponent<Button>());
-            Engine.Step(D);
+            Engine.Step(Frame);
             Assert.False(prompt);
             Assert.False(ErrorManager.Instance.GetIsPromptDisplayed());
             if (pass == 0) Assert.Equal(SceneType.GameScene2D, Spy.Last.TargetSceneType);
@@ -425,27 +425,27 @@ public class GameSceneTests
         int backs = 0;
         var canvas = ui360.GetComponent<Canvas>();
         ErrorManager.Instance.PromptError(type, canvas, () => backs++);
-        Engine.Step(D);
+        Engine.Step(Frame);
         Button back = ui360.GetComponentInChildren<AbstractPopupView>().transform.Find("Content/Back").GetComponent<Button>();
         Engine.Click(back);
         Engine.Click(back);
-        Engine.Step(D);
+        Engine.Step(Frame);
         Assert.Equal(1, backs);
         Assert.False(back);
         ErrorManager.Instance.PromptError(type, canvas, () => backs++, () => backs += 10);
-        Engine.Step(D);
+        Engine.Step(Frame);
         Transform next = ui360.GetComponentInChildren<AbstractPopupView>().transform.Find("Content/Continue");
         if (next != null)
         {
             Engine.Click(next.GetComponent<Button>());
             Engine.Click(next.GetComponent<Button>());
-            Engine.Step(D);
+            Engine.Step(Frame);
             Assert.Equal(11, backs);
         }
         ErrorManager.Instance.PromptError(type, canvas, null);
         Assert.True(ErrorManager.Instance.GetIsPromptDisplayed());
         ErrorManager.Instance.ClearAllOpenErrorPrompts();
-        Engine.Step(D);
+        Engine.Step(Frame);
         Assert.False(ErrorManager.Instance.GetIsPromptDisplayed());
     }
 
@@ -461,7 +461,7 @@ public class GameSceneTests
         if (press == "menu") Engine.Click(Engine.GetField<Button>(ui, "Btn2D_Menu2D"));
         if (press == "escape") Engine.PressKey(KeyCode.Escape);
         if (press == "gaze") Engine.GetField<GazeListener>(ui, "BtnVR_GameScene2D").TakeFocus();
-        if (press == "gaze") Engine.Run(1.1f, D);
+        if (press == "gaze") Engine.Run(1.1f, Frame);
         AssertSwitched(expected, expected == SceneType.Menu2D ? "Menu2D" : "Reef");
     }
 

@@ -10,7 +10,7 @@ public class GazeTests
     List<string> log = new List<string>();
     GazeCaster eye;
 
-    GazeListener L(string n, Vector3 pos, Transform parent = null)
+    GazeListener Listener(string n, Vector3 pos, Transform parent = null)
     {
         var g = new GameObject(n, typeof(SphereCollider));
         g.transform.SetParent(parent);
@@ -52,10 +52,10 @@ public class GazeTests
             Engine.SetField(x, "defaultCrosshair", def = Img("D", x.transform));
             Engine.SetField(x, "focusedCrosshair", (f = Img("F", x.transform)).gameObject);
             Engine.SetField(x, "loaderImage", ld = Img("L", x.transform));
-            L("N", new Vector3(0, 0, 3)).Interactable = false;
-            a = L("A", new Vector3(0, 0, 5));
-            L("B", new Vector3(0, 0, 8));
-            L("Ch", new Vector3(5, 0, -5), L("C", new Vector3(5, 0, 0)).transform);
+            Listener("N", new Vector3(0, 0, 3)).Interactable = false;
+            a = Listener("A", new Vector3(0, 0, 5));
+            Listener("B", new Vector3(0, 0, 8));
+            Listener("Ch", new Vector3(5, 0, -5), Listener("C", new Vector3(5, 0, 0)).transform);
         });
         Look(0, 0.5f);
         Assert.Equal(a, eye.CurrentListener);
@@ -94,7 +94,7 @@ public class GazeTests
             ui = new GameObject("Ui", typeof(Image), typeof(GazeListener)).GetComponent<GazeListener>();
             ui.transform.position = new Vector3(960, 540, 0);
             ((RectTransform)ui.transform).sizeDelta = Vector2.one * 100;
-            h = L("H", new Vector3(0, 0, 5));
+            h = Listener("H", new Vector3(0, 0, 5));
             Engine.SetField(h, "GazeAndHold", true);
             var mr = h.gameObject.AddComponent<MeshRenderer>();
             mr.material = new Material(Shader.Find("x"));

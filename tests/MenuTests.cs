@@ -21,7 +21,7 @@ public class MenuTests
     readonly List<CollectibleCategory> cats = new List<CollectibleCategory>();
 
     static Sprite Spr(string n) { var s = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero); s.name = n; return s; }
-    static void F(object o, params object[] kv) { for (int i = 0; i < kv.Length; i += 2) Engine.SetField(o, (string)kv[i], kv[i + 1]); }
+    static void Set(object o, params object[] kv) { for (int i = 0; i < kv.Length; i += 2) Engine.SetField(o, (string)kv[i], kv[i + 1]); }
     static T Ui<T>(string name, Transform parent, float w = 100, float h = 100) where T : Component
     {
         var go = new GameObject(name);
@@ -41,8 +41,8 @@ public class MenuTests
             c.name = "Cat" + i;
             var p = ScriptableObject.CreateInstance<PostProcessingProfile>();
             p.bloom.settings = new BloomModel.Settings { bloom = new BloomModel.BloomSettings { intensity = 1 + i } };
-            F(c, "listIndex", i, "sceneName", "World" + i, "completionBadge", Spr("badge" + i), "postProcessingProfile", p);
-            F(c.vfxData, "color", new Color(0.1f * i, 0.5f, 1f, 1f), "waveSpeed01", 1f + i, "iceBergOpacity", 0.25f * i, "caustics_UseNoise", i == 1);
+            Set(c, "listIndex", i, "sceneName", "World" + i, "completionBadge", Spr("badge" + i), "postProcessingProfile", p);
+            Set(c.vfxData, "color", new Color(0.1f * i, 0.5f, 1f, 1f), "waveSpeed01", 1f + i, "iceBergOpacity", 0.25f * i, "caustics_UseNoise", i == 1);
             c.defaultVfxBackground = i == 2;
             c.Collectibles = new List<CollectibleItem>();
             for (int k = 0; k < 2; k++)
@@ -50,7 +50,7 @@ public class MenuTests
                 var it = ScriptableObject.CreateInstance<CollectibleItem>();
                 it.name = "Card" + i + k;
                 var tex = new Texture2D(1, 1); tex.name = "img" + i + k;
-                F(it, "image", tex, "isARCard", k == 0, "primarySnapTarget", i + k == 0);
+                Set(it, "image", tex, "isARCard", k == 0, "primarySnapTarget", i + k == 0);
                 Engine.RegisterResource("Collectibles/Items/" + it.name, it);
                 c.Collectibles.Add(it);
             }
@@ -65,9 +65,9 @@ public class MenuTests
     {
         var v = Ui<CategoryView>(name, parent, 1000, 500);
         var tpl = Ui<CollectibleItemView2D>("Template", v.transform, 200, 300);
-        F(tpl, "image", tpl.gameObject.AddComponent<RawImage>());
+        Set(tpl, "image", tpl.gameObject.AddComponent<RawImage>());
         tpl.gameObject.SetActive(false);
-        F(v, "itemTemplate", tpl, "category", c);
+        Set(v, "itemTemplate", tpl, "category", c);
         return v;
     }
 
@@ -78,7 +78,7 @@ public class MenuTests
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             new GameObject("Transitions").AddComponent<SceneTransitionManager>();
             narrator = new GameObject("Narrator", typeof(Animator), typeof(AudioSource)).AddComponent<Narrator>();
-            F(narrator, "onScreenAnchor", new GameObject("On"), "offScreenAnchor", new GameObject("Off"));
+            Set(narrator, "onScreenAnchor", new GameObject("On"), "offScreenAnchor", new GameObject("Off"));
             if (noNarrator) UnityEngine.Object.DestroyImmediate(narrator.gameObject);
             var vfx = new GameObject("Background").AddComponent<BackgroundVFX>();
             cylinder = new GameObject("Cylinder").AddComponent<MeshRenderer>();
@@ -87,7 +87,7 @@ public class MenuTests
             foreach (var r in icebergs.Append(cylinder)) r.sharedMaterial = new Material(Shader.Find("S"));
             post = new GameObject("Camera").AddComponent<PostProcessingBehaviour>();
             post.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
-            F(vfx, "CylindarMeshRenderer", cylinder, "IceBergGroup", ice, "PostProcessingBehaviour", post);
+            Set(vfx, "CylindarMeshRenderer", cylinder, "IceBergGroup", ice, "PostProcessingBehaviour", post);
 
             var root = Ui<Canvas>("Canvas", null, 1920, 1080).transform;
             // The AR card timeline is built (and hidden) by CarousselView before the menu starts.
@@ -95,7 +95,7 @@ public class MenuTests
             var arScroll = Ui<ScrollRect>("ARScroll", timeline.transform, 1000, 500);
             var snap = arScroll.gameObject.AddComponent<ARCardScrollSnap>();
             arContent = Ui<RectTransform>("ARViewport", arScroll.transform, 1000, 500);
-            F(arScroll.gameObject.AddComponent<CarousselView>(), "categoryPrefab", Row("ARRow", arContent, null), "horizontalScrollRect", arScroll,
+            Set(arScroll.gameObject.AddComponent<CarousselView>(), "categoryPrefab", Row("ARRow", arContent, null), "horizontalScrollRect", arScroll,
                 "menu", timeline, "arCardScrollSnap", snap, "eraTextures", new Texture2D[0]);
 
             menu = root.gameObject.AddComponent<MenuView>();
@@ -109,7 +109,7 @@ public class MenuTests
             catBtns = new Button[3]; badges = new Image[3];
             for (int i = 0; i < 3; i++) { catBtns[i] = Ui<Button>("CatBtn" + i, home.transform); badges[i] = Ui<Image>("Badge" + i, catBtns[i].transform); }
             var catItems = home.AddComponent<CategoryItemView>();
-            F(catItems, "menuView", menu, "categoryButtons", catBtns, "completionBadges", badges);
+            Set(catItems, "menuView", menu, "categoryButtons", catBtns, "completionBadges", badges);
             smallBadge = Ui<Image>("SmallBadge", home.transform);
             collection = Ui<CanvasGroup>("Collection", root).gameObject;
             catScroll = Ui<ScrollRect>("CatScroll", collection.transform, 1000, 500);
@@ -128,14 +128,14 @@ public class MenuTests
             enterBtn = Ui<Button>("Enter", navigation.transform);
             prevArrow = prevBtn.gameObject.AddComponent<Image>(); nextArrow = nextBtn.gameObject.AddComponent<Image>();
             prevArrow.rectTransform.anchoredPosition = new Vector2(-100, 10); nextArrow.rectTransform.anchoredPosition = new Vector2(100, 20);
-            F(navigation.AddComponent<ArrowPositions>(), "RightArrow", nextArrow, "LeftArrow", prevArrow);
+            Set(navigation.AddComponent<ArrowPositions>(), "RightArrow", nextArrow, "LeftArrow", prevArrow);
             progress = Ui<Text>("Progress", navigation.transform);
             var buttons = navigation.AddComponent<MenuButtonsView>();
-            F(buttons, "menuView", menu, "categoryScrollRect", catScroll, "canvasGroup", btnGroup, "previousButton", prevBtn, "nextButton", nextBtn,
+            Set(buttons, "menuView", menu, "categoryScrollRect", catScroll, "canvasGroup", btnGroup, "previousButton", prevBtn, "nextButton", nextBtn,
                 "enterButton", enterBtn, "progressText", progress);
             terms = Ui<CanvasGroup>("Terms", root);
             pageContainer = Ui<Image>("CompletedPage", root);
-            F(menu, "videoStatupDelay", 1f, "menuButtonsView", buttons, "arCardScrollSnap", snap, "introAnimation", introAnim,
+            Set(menu, "videoStatupDelay", 1f, "menuButtonsView", buttons, "arCardScrollSnap", snap, "introAnimation", introAnim,
                 "introAudioClip", AudioClip.Create("intro", 44100 * 4, 1, 44100, false),
                 "IntroContainer", intro, "HomeMenuContainer", home, "CollectionMenuContainer", collection, "TimelineMenuContainer", timeline,
                 "categoryScrollRect", catScroll, "arCardScrollRect", arScroll, "termsGroup", terms, "canvas2DGroup", canvas2D,
@@ -147,7 +147,7 @@ public class MenuTests
                 "CompletedBadgeSprite", smallBadge, "CompletedPageHeaderText", Ui<Text>("Header", pageContainer.transform),
                 "CompletedPageAreaText", Ui<Text>("Area", pageContainer.transform), "TransitionScreen", Ui<Image>("Transition", root),
                 "BadgeBackdropScreen", Ui<Image>("Backdrop", root));
-            foreach (var n in new[] { "HomeSprite", "ARSprite", "CollectionsSprite" }) F(menu, n + "On", Spr(n + "On"), n + "Off", Spr(n + "Off"));
+            foreach (var n in new[] { "HomeSprite", "ARSprite", "CollectionsSprite" }) Set(menu, n + "On", Spr(n + "On"), n + "Off", Spr(n + "Off"));
         });
         for (int w = 0; w < 3; w++) Engine.RegisterScene("World" + w, () =>
         {

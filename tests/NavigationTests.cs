@@ -26,7 +26,7 @@ public class NavigationTests
     Transform player;
     Text title, desc;
 
-    static void R(float s) => Engine.Run(s, 0.05f);
+    static void Run(float s) => Engine.Run(s, 0.05f);
     static AudioClip Clip(string n) => AudioClip.Create(n, 3000, 1, 1000, false);
 
     static CollectibleItem Item(string name, bool unlocked)
@@ -120,9 +120,9 @@ public class NavigationTests
         Assert.Equal(new[] { "NodeB,NodeC", "NodeA", "NodeA", "" }, new[] { Links("A"), Links("B"), Links("C"), Links("D") });
         Assert.Equal(0.5f, nodes["A"].GetComponent<SphereCollider>().radius);
         Assert.InRange(nodes["D"].GetComponent<SphereCollider>().radius, 5.5f, 6f);
-        R(0.9f);
+        Run(0.9f);
         Assert.Single(Rec.Log);
-        R(3.5f);
+        Run(3.5f);
         Assert.Equal("Narrator_StartTalk:Narrator", Rec.Log[1]);
         Assert.Equal(items[0].GetIntroClips[0], narrator.GetComponent<AudioSource>().clip);
         Assert.Equal("AH|AC", title.text + "|" + desc.text);
@@ -145,19 +145,19 @@ public class NavigationTests
         Until("Narrator_StopTalking:Narrator");
         Assert.True(Engine.RunUntil(() => Shown("B"), 1, 0.05f));
         Assert.False(Shown("C"));
-        R(0.7f);
+        Run(0.7f);
         Assert.True(Shown("C"));
         Assert.Equal(fill, nodes["B"].GetComponent<AudioSource>().clip);
         Until("NavigationNode_Clicked:NodeB");
         Assert.Equal(click, nodes["B"].GetComponent<AudioSource>().clip);
-        R(0.6f);
+        Run(0.6f);
         Assert.False(Shown("C"));
-        R(1.2f);
+        Run(1.2f);
         Assert.NotEqual(Pos[1], player.position);
-        R(0.3f);
+        Run(0.3f);
         Assert.Equal(Pos[1], player.position);
         Assert.Equal("NavigationNode_Completed:NodeB", Rec.Log.Last());
-        R(2.1f);
+        Run(2.1f);
         Assert.Equal(items[1].GetIntroClips[0], narrator.GetComponent<AudioSource>().clip);
     }
 
@@ -168,7 +168,7 @@ public class NavigationTests
     {
         Enter();
         Until("Narrator_StopTalking:Narrator");
-        R(0.9f);
+        Run(0.9f);
         Vector2 at = Camera.main.WorldToScreenPoint(Pos[2]);
         Engine.TouchDown(0, at);
         Engine.Step(0.05f);
@@ -177,7 +177,7 @@ public class NavigationTests
         Assert.Equal(click, nodes["C"].GetComponent<AudioSource>().clip);
         Assert.Equal(travels, Rec.Log.Contains("NavigationNode_Clicked:NodeC"));
         if (!travels) return;
-        R(1.55f);
+        Run(1.55f);
         Assert.Equal(-18.43f, Mathf.DeltaAngle(0, player.eulerAngles.y), 1);
         Until("NavigationNode_Completed:NodeC");
         Assert.Equal(Pos[2], player.position);
@@ -189,9 +189,9 @@ public class NavigationTests
     {
         Enter();
         player.GetComponent<NavigationMotionController>().MoveToTarget(nodes["D"], items[3], null);
-        R(5.9f);
+        Run(5.9f);
         Assert.NotEqual(Pos[3], player.position);
-        R(0.2f);
+        Run(0.2f);
         Assert.Equal(Pos[3], player.position);
     }
 
@@ -245,7 +245,7 @@ public class NavigationTests
 
     void Landed(SceneType type)
     {
-        R(1.5f);
+        Run(1.5f);
         Assert.Equal(type + ",Jungle,Jungle,J2", string.Join(",", Rec.P.TargetSceneType, Rec.P.CustomSceneName, Rec.P.Category.name, Rec.P.Item.name));
     }
 
@@ -255,17 +255,17 @@ public class NavigationTests
         var list = Menu(false);
         var button = Object.FindObjectOfType<Button>();
         Engine.Click(button);
-        R(0.2f);
+        Run(0.2f);
         Assert.True(list.All(i => i.gameObject.activeSelf));
         Assert.Equal(O, list[2].transform.localScale);
-        R(0.7f);
+        Run(0.7f);
         Assert.Equal(new Vector3(0, 200, 0), list[2].transform.localPosition);
-        R(2.2f);
+        Run(2.2f);
         Assert.True(list[0].gameObject.activeSelf);
-        R(0.7f);
+        Run(0.7f);
         Assert.DoesNotContain(list, i => i.gameObject.activeSelf);
         Engine.Click(button);
-        R(0.5f);
+        Run(0.5f);
         Engine.Click(list[1].GetComponent<Button>());
         Landed(SceneType.GameScene2D);
     }
@@ -276,11 +276,11 @@ public class NavigationTests
         var list = Menu(false);
         var button = Object.FindObjectOfType<Button>();
         Engine.Click(button);
-        R(0.2f);
+        Run(0.2f);
         Engine.Click(button);
-        R(1f);
+        Run(1f);
         Engine.Click(button);
-        R(0.7f);
+        Run(0.7f);
         Assert.Equal(new Vector3(0, 200, 0), list[2].transform.localPosition);
     }
 
@@ -290,22 +290,22 @@ public class NavigationTests
         var list = Menu(true);
         var eye = Object.FindObjectOfType<GazeCaster>().transform;
         eye.LookAt(Vector3.forward * 5);
-        R(1.2f);
+        Run(1.2f);
         Assert.True(list.All(i => i.gameObject.activeSelf));
         Assert.Equal("False0.15,True1", string.Join(",", list.Take(2).Select(i => i.GetComponent<GazeListener>().Interactable + "" + i.GetComponent<MeshRenderer>().material.GetFloat("_Alpha"))));
         eye.LookAt(list[2].transform.position);
-        R(0.8f);
+        Run(0.8f);
         Assert.Equal(Vector3.one * 1.3f, list[2].transform.localScale);
         eye.rotation = Quaternion.Euler(0, 180, 0);
-        R(1.9f);
+        Run(1.9f);
         Assert.Equal(Vector3.one, list[2].transform.localScale);
         Assert.True(list[0].gameObject.activeSelf);
-        R(1f);
+        Run(1f);
         Assert.DoesNotContain(list, i => i.gameObject.activeSelf);
         eye.LookAt(Vector3.forward * 5);
-        R(1.5f);
+        Run(1.5f);
         eye.LookAt(list[0].transform.position);
-        R(1.5f);
+        Run(1.5f);
         Assert.Null(Rec.P);
         eye.LookAt(list[1].transform.position);
         Landed(SceneType.GameSceneVR);
@@ -316,7 +316,7 @@ public class NavigationTests
     {
         var list = Menu(true, false);
         Object.FindObjectOfType<GazeCaster>().transform.LookAt(Vector3.forward * 5);
-        R(2f);
+        Run(2f);
         Assert.DoesNotContain(list, i => i.gameObject.activeSelf);
         Assert.Equal(0.15f, Object.FindObjectOfType<VRSceneNavigator>().GetComponent<MeshRenderer>().material.GetFloat("_Alpha"));
     }
