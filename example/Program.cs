@@ -149,7 +149,7 @@ public static class Program
         new GameObject("EventSystem", typeof(EventSystem));
         new GameObject("SceneTransitionManager", typeof(SceneTransitionManager));
 
-        var narrator = new GameObject("Narrator", typeof(Animator), typeof(AudioSource)).AddComponent<Narrator>();
+        new GameObject("Narrator", typeof(Animator), typeof(AudioSource)).AddComponent<Narrator>();
 
         var background = new GameObject("BackgroundVFX").AddComponent<BackgroundVFX>();
         var post = background.gameObject.AddComponent<PostProcessingBehaviour>();

@@ -1008,11 +1008,11 @@ namespace StandIn
                 {
                     if (pair.Value.activeInHierarchy)
                     {
-                        pair.Value.components.ToArray().ToList().ForEach(Wake);
+                        pair.Value.components.ToList().ForEach(Wake);
                     }
                 }
             }
-            return go != null ? (Object)root : (Object)map[comp];
+            return go != null ? root : (Object)map[comp];
         }
 
         private static void CreateClones(GameObject source, Dictionary<object, object> map, List<KeyValuePair<GameObject, GameObject>> pairs)
